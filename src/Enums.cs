@@ -1,0 +1,35 @@
+/// <summary>
+/// The game's enums. Order matters where values index arrays or are counted: POWER_UP_TYPE indexes
+/// PowerUpManager's arrays (TOTAL is the count and "none"), ENEMY_TYPE follows EnemySpawner's
+/// prefab list (COUNT last), SFX variations are consecutive values, LEADERBOARD_TYPE is the tab order.
+/// </summary>
+public enum GAME_STATE { INACTIVE, ACTIVATING, ACTIVE }
+
+public enum MENU_STATE { MAIN_MENU, GAMEPLAY, PAUSE_MENU, REVIVE_MENU, END_MENU, SETTING_MENU }
+
+public enum POPUP_MENU_TYPE { MESSAGE, PROCESSING, QUIT_GAME, IAP_NO_ADS, IAP_REMINDER, RATE_US, POWER_UP }
+
+public enum WEAPON_TYPE { BASIC_WEAPON, LIGHTNING, MACHINE_GUN, MIRROR_IMAGE, SHOCKWAVE, SHOTGUN, CHAIN_LIGHTNING, CHASER, LASER }
+
+public enum POWER_UP_TYPE { LIGHTNING, MACHINE_GUN, MIRROR_IMAGE, SHOCKWAVE, SHOTGUN, CHAIN_LIGHTNING, CHASER, LASER, METAL_WALL, TIME_SLOW, TOTAL }
+
+/// <summary>
+/// PlayerData reads a missing answer as NONE while EndMenu asks for NOT_SHOWN: both name "never asked".
+/// </summary>
+public enum REMINDER_STATE { NONE, NOT_SHOWN = NONE, REMINDED, DONE }
+
+public enum BGM { GAMEPLAY }
+
+public enum SFX {
+	BUTTON_CLICK, COLLECT_POWER_UP, ENEMY_DESTROYED_1, ENEMY_DESTROYED_2, EXPLOSION, LEVEL_UP, NEW_HIGHSCORE,
+	PLAYER_DEAD, POWER_UNLOCK, CHAIN_LIGHTNING, SHOOT_NORMAL, SHOOT_CHAIN_LIGHTNING, SHOOT_CHASER, SHOOT_EXPLOSION,
+	SHOOT_LASER, SHOOT_SHOTGUN
+}
+
+public enum SFX_LOOP { LIGHTNING }
+
+public enum ENEMY_TYPE { NORMAL, SIN_WAVE, SPIRAL, SPLITTER, COUNT }
+
+public enum LEADERBOARD_TYPE { GLOBAL, AROUND, FRIENDS }
+
+public enum SETTING_STATE { ROOT, CREDITS, FOLLOW_US, COLLECTION, POWER_UPS, CHANGE_NAME }

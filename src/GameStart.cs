@@ -1,0 +1,322 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The game's scene, built in code: everything is made under an inactive root and wired, then the
+/// root is activated so Awake, OnEnable and Start run in hierarchy order.
+/// </summary>
+public static partial class GameStart {
+	static GameManager s_gameManager;
+	static Player s_player;
+
+	const float RADIUS = 275f;
+
+	[RuntimeInitializeOnLoadMethod]
+	public static void Load() {
+		GameObject root = new GameObject("Scene");
+		root.SetActive(false);
+		BuildWorld(root.transform);
+		BuildMenus(root.transform);
+		root.SetActive(true);
+	}
+
+	static GameObject Obj(string name, Transform parent, float x = 0f, float y = 0f) {
+		GameObject go = new GameObject(name);
+		go.transform.SetParent(parent, false);
+		go.transform.localPosition = new Vector3(x, y, 0f);
+		return go;
+	}
+
+	static T Add<T>(string name, Transform parent, float x = 0f, float y = 0f) where T : Component {
+		return Obj(name, parent, x, y).AddComponent<T>();
+	}
+
+	static tk2dTextMesh Label(string name, Transform parent, float x, float y, string text = "") {
+		tk2dTextMesh t = Add<tk2dTextMesh>(name, parent, x, y);
+		t.text = text;
+		return t;
+	}
+
+	static tk2dUIItem Button(string name, Transform parent, float x, float y, Component target, string clickMethod, float w = 120f, float h = 60f) {
+		tk2dUIItem item = Add<tk2dUIItem>(name, parent, x, y);
+		item.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(w, h);
+		item.sendMessageTarget = target.gameObject;
+		item.SendMessageOnClickMethodName = clickMethod;
+		if (target is UIBase) {
+			item.SendMessageOnDownMethodName = "ButtonDown";
+			item.SendMessageOnUpMethodName = "ButtonUp";
+		}
+		return item;
+	}
+
+	// A placeholder sprite named after its art, on a new object or on the given one.
+	static T Art<T>(string name, Transform parent, float x = 0f, float y = 0f) where T : tk2dBaseSprite {
+		T s = Add<T>(name, parent, x, y);
+		s.SetSprite(name);
+		return s;
+	}
+
+	static tk2dSprite Art(string name, Transform parent, float x = 0f, float y = 0f) {
+		return Art<tk2dSprite>(name, parent, x, y);
+	}
+
+	static T Skin<T>(T c, string sprite, string tag = "Untagged") where T : Component {
+		c.gameObject.AddComponent<tk2dSprite>().SetSprite(sprite);
+		c.tag = tag;
+		return c;
+	}
+
+	static CircleCollider2D Circle(Component c, float radius, float y = 0f) {
+		CircleCollider2D col = c.gameObject.AddComponent<CircleCollider2D>();
+		col.radius = radius;
+		col.offset = new Vector2(0f, y);
+		col.isTrigger = true;
+		return col;
+	}
+
+	// A beam's collider: from the object along its local up (toward the centre) for the given length.
+	static void Beam(Component c, float length) {
+		BoxCollider2D col = c.gameObject.AddComponent<BoxCollider2D>();
+		col.size = new Vector2(30f, length);
+		col.offset = new Vector2(0f, length * 0.5f);
+		col.isTrigger = true;
+	}
+
+	static ParticleUnscaledTimer Particles(string name, Transform parent) {
+		return Add<ParticleSystem>(name, parent).gameObject.AddComponent<ParticleUnscaledTimer>();
+	}
+
+	static List<E> Clips<E>(out List<AudioClip> clips, out List<string> paths, string folder, float seconds) {
+		List<E> types = new List<E>();
+		clips = new List<AudioClip>();
+		paths = new List<string>();
+		foreach (E e in Enum.GetValues(typeof(E))) {
+			types.Add(e);
+			clips.Add(AudioClip.Create(e.ToString(), (int)(44100 * seconds), 1, 44100, false));
+			paths.Add("/Audio/" + folder + "/" + e + ".ogg");
+		}
+		return types;
+	}
+
+	static EnemyData Meteor(ENEMY_TYPE type, int speed, int maxCount = 1, int shieldChance = 0, int maxShields = 0) {
+		return new EnemyData { m_enemyType = type, m_multiSpawnRange = new RangeValueInt(1, maxCount), m_speed = speed,
+			m_shieldChance = shieldChance, m_maxShieldCount = maxShields };
+	}
+
+	static LevelData Level(int target, float minDelay, float maxDelay, params EnemyData[] meteors) {
+		return new LevelData { m_targetScore = target, m_spawnDelayRange = new RangeValueFloat(minDelay, maxDelay),
+			m_enemyDataList = new List<EnemyData>(meteors) };
+	}
+
+	static void BuildWorld(Transform root) {
+		Transform prefabs = Obj("Prefabs", root).transform;
+		prefabs.gameObject.SetActive(false);
+
+		// Rank r needs 5r exp; medals at the odd ranks 3..33, power-ups at the even ranks 2..20.
+		PlayerData data = Add<PlayerData>("PlayerData", root);
+		data.m_expReqList = new int[60];
+		for (int i = 0; i < data.m_expReqList.Length; i++) data.m_expReqList[i] = 5 * (i + 1);
+		data.m_badgeReqList = new int[16];
+		for (int i = 0; i < data.m_badgeReqList.Length; i++) data.m_badgeReqList[i] = 3 + 2 * i;
+
+		// Services after PlayerData (its Start hears the online score): sign-ins, store and ads start as they wake.
+		Add<PlayFabManager>("PlayFabManager", root);
+		Add<GSManager>("GSManager", root);
+		Add<FBManager>("FBManager", root);
+		Add<AdManager>("AdManager", root);
+		Add<IAPManager>("IAPManager", root);
+
+		AudioManager audio = Add<AudioManager>("AudioManager", root);
+		AudioMapper mapper = audio.m_mapper = audio.gameObject.AddComponent<AudioMapper>();
+		mapper.m_audioManager = audio;
+		audio.m_sfxSource = audio.gameObject.AddComponent<AudioSource>();
+		audio.m_bgmSource = audio.gameObject.AddComponent<AudioSource>();
+		audio.m_bgmSource.loop = true;
+		audio.m_loopObject = Obj("Loops", audio.transform);
+		audio.m_sfxTypeList = Clips<SFX>(out audio.m_sfxList, out mapper.m_sfxPathList, "SFX", 0.3f);
+		audio.m_bgmTypeList = Clips<BGM>(out audio.m_bgmList, out mapper.m_bgmPathList, "BGM", 60f);
+		audio.m_loopTypeList = Clips<SFX_LOOP>(out audio.m_loopList, out mapper.m_loopPathList, "Loop", 1f);
+
+		CameraManager cams = Add<CameraManager>("CameraManager", root);
+		cams.m_camera = Add<Camera>("Main Camera", cams.transform);
+		cams.m_camera.tag = "MainCamera";
+		cams.m_camera.transform.localPosition = new Vector3(0f, 0f, -10f);
+		cams.m_camera2d = cams.m_camera.gameObject.AddComponent<tk2dCamera>();
+
+		// Effects: the laser's lightning wakes before EffectManager, which colours it in Awake.
+		GameObject bolt = Art("eft_power_light", prefabs).gameObject;
+		GameObject glow = Art<tk2dSlicedSprite>("eft_card_lightling_glow", prefabs).gameObject;
+		GameObject spot = Art("eft_card_lightling_corner", prefabs).gameObject;
+		Func<string, Transform, LightningController> lightning = (name, parent) => {
+			LightningController l = Add<LightningController>(name, parent);
+			l.m_boltPrefab = bolt;
+			l.m_glowPrefab = glow;
+			l.m_spotPrefab = spot;
+			l.m_boltRoot = Obj("Bolts", l.transform).transform;
+			l.m_thickScale = new List<float> { 1f };
+			l.m_startPosList = new List<Vector2> { Vector2.zero };
+			return l;
+		};
+		LightningController laser = lightning("LaserLightning", root);
+		EffectManager fx = Add<EffectManager>("EffectManager", root);
+		fx.m_laserLightning = laser;
+		fx.m_lightningControllerPrefab = lightning("ChainLightning", prefabs).gameObject;
+		BurstEffect burst = Add<BurstEffect>("BurstEffect", prefabs);
+		burst.m_burstSprite = Art("eft_burst", burst.transform);
+		burst.m_particle = Add<ParticleSystem>("Particle", burst.transform);
+		burst.m_particle2 = Add<ParticleSystem>("BulletParticle", burst.transform);
+		fx.m_burstPrefab = burst.gameObject;
+		fx.m_laserDeadPrefab = Art("eft_laser_dead", prefabs).gameObject;
+		fx.m_trackerPrefab = Art<tk2dTiledSprite>("eft_tracker", prefabs).gameObject;
+		fx.m_powerUpParticle = Add<ParticleSystem>("PowerUpParticle", fx.transform);
+
+		// The world: centred on the origin, shaken by hits.
+		Transform world = Obj("World", root).transform;
+		BackgroundManager bg = Add<BackgroundManager>("Background", world);
+		bg.m_particleTimers = new[] { Particles("Stars", bg.transform), Particles("Dust", bg.transform) };
+		RotatingEffect rings = Add<RotatingEffect>("Rings", bg.transform);
+		rings.m_trans = new[] { Art("bg_ring1", rings.transform).transform, Art("bg_ring2", rings.transform).transform,
+			Art("bg_ring3", rings.transform).transform };
+		bg.m_rotatingEffects = new[] { rings };
+		Transform circle = Art("circle", world).transform;
+
+		Wall wall = Skin(Add<Wall>("Wall", world), "wall");
+		Circle(wall, RADIUS - 30f);
+		wall.m_rotSprite = Art("wall_rot", wall.transform);
+		wall.m_shieldSprite = Art("wall_shield", wall.transform);
+		wall.m_slowMoSprite = Art("wall_slowmo_lines", wall.transform);
+		wall.m_particle = Particles("WallParticle", wall.transform);
+
+		// Meteors, one prefab per ENEMY_TYPE in order, sharing the shield prefab.
+		Shield shield = Skin(Add<Shield>("Shield", prefabs), "shield");
+		Circle(shield, 45f);
+		Func<Enemy, GameObject> meteor = e => {
+			Circle(Skin(e, "meteor01", "Enemy"), 25f);
+			e.m_shieldPrefab = shield.gameObject;
+			return e.gameObject;
+		};
+		EnemySpawner spawner = Skin(Add<EnemySpawner>("Spawner", world), "spawner", "Spawner");
+		Circle(spawner, 30f);
+		spawner.m_enemyPrefabs = new List<GameObject> { meteor(Add<Enemy>("Meteor", prefabs)), meteor(Add<EnemySin>("MeteorSin", prefabs)),
+			meteor(Add<EnemySpiral>("MeteorSpiral", prefabs)), meteor(Add<EnemySplit>("MeteorSplit", prefabs)) };
+
+		// Bullets: round shots, and beams reaching from the ring to the spawner.
+		float beam = RADIUS - 30f;
+		GameObject basicBullet = Circle(Skin(Add<BulletBasic>("BulletBasic", prefabs), "bullet_basic", "Bullet"), 12f).gameObject;
+		BulletChaser chaser = Skin(Add<BulletChaser>("BulletChaser", prefabs), "bullet_chaser", "Bullet");
+		Circle(chaser, 12f);
+		chaser.m_tracker = Art<tk2dTiledSprite>("eft_tracker", chaser.transform);
+		BulletLightning bolts = Skin(Add<BulletLightning>("BulletLightning", prefabs), "bullet_lightning", "Bullet");
+		Beam(bolts, beam);
+		BulletLaser beams = Skin(Add<BulletLaser>("BulletLaser", prefabs), "bullet_laser", "Bullet");
+		Beam(beams, beam);
+		BulletShockwave bomb = Skin(Add<BulletShockwave>("BulletShockwave", prefabs), "bullet_explosion", "Bullet");
+		Circle(bomb, 12f);
+		bomb.m_shockwave = Art("eft_shockwave", bomb.transform).gameObject.AddComponent<Shockwave>();
+		bomb.m_shockwave.gameObject.AddComponent<tk2dSpriteAnimator>().DefaultClipName = "shockwave";
+		Circle(bomb.m_shockwave, 0f);
+		GameObject chainBullet = Circle(Skin(Add<BulletChainLightning>("BulletChainLightning", prefabs), "bullet_link", "Bullet"), 12f).gameObject;
+
+		// The player: the root turns, the ship sits on the ring below the centre at zero turn.
+		Player player = s_player = Skin(Add<Player>("Player", world), "player_ring", "PlayerRing");
+		Circle(player, 30f, -RADIUS);
+		Transform pt = player.transform;
+		player.m_centerPoint = Obj("Ship", pt, 0f, -RADIUS).transform;
+		player.m_centerPoint.tag = "Player";
+		Circle(player.m_centerPoint, 60f);
+		Func<WeaponBase, GameObject, float, float, float, WeaponBase> weapon = (w, bullet, delay, x, y) => {
+			Skin(w, "ship");
+			w.transform.localPosition = new Vector3(x, y, 0f);
+			w.m_bulletPrefab = bullet;
+			w.m_spawnDelay = delay;
+			w.m_burstSprite = Art("ship_burst", w.transform, 0f, 30f);
+			return w;
+		};
+		float down = -RADIUS, side = RADIUS * 0.866f, up = RADIUS * 0.5f;
+		WeaponBasic basic = player.m_basicWeapon = (WeaponBasic)weapon(Add<WeaponBasic>("BasicWeapon", pt), basicBullet, 0.25f, 0f, down);
+		basic.m_speed = 500f;
+		player.m_highlightArea = Art("ship_highlight", basic.transform, 0f, 60f);
+		player.m_shipTrail = Add<ParticleSystem>("ShipTrail", basic.transform, 0f, -20f);
+		player.m_machineWeapon = (WeaponBasic)weapon(Add<WeaponBasic>("MachineGun", pt), basicBullet, 0.1f, 0f, down);
+		player.m_machineWeapon.m_speed = 700f;
+		player.m_chaserWeapon = (WeaponChaser)weapon(Add<WeaponChaser>("ChaserWeapon", pt), chaser.gameObject, 0.3f, 0f, down);
+		player.m_chaserWeapon.m_speed = 400f;
+		player.m_lightningWeapon = (WeaponLightning)weapon(Add<WeaponLightning>("LightningWeapon", pt), bolts.gameObject, 0.05f, 0f, down);
+		player.m_lightningWeapon.m_targetPoint = Obj("Target", player.m_lightningWeapon.transform, 0f, beam).transform;
+		player.m_laserWeapon = (WeaponLaser)weapon(Add<WeaponLaser>("LaserWeapon", pt), beams.gameObject, 0.15f, 0f, down);
+		player.m_shockwaveWeapon = (WeaponShockwave)weapon(Add<WeaponShockwave>("ShockwaveWeapon", pt), bomb.gameObject, 0.4f, 0f, down);
+		player.m_shockwaveWeapon.m_speed = 400f;
+		player.m_shockwaveWeapon.m_shockwaveMaxRadius = 120f;
+		player.m_shotgunWeapon = (WeaponShotgun)weapon(Add<WeaponShotgun>("ShotgunWeapon", pt), basicBullet, 0.35f, 0f, down);
+		player.m_shotgunWeapon.m_speed = 500f;
+		player.m_chainLightningWeapon = (WeaponChainLightning)weapon(Add<WeaponChainLightning>("ChainLightningWeapon", pt), chainBullet, 0.3f, 0f, down);
+		player.m_chainLightningWeapon.m_speed = 500f;
+		player.m_chainLightningWeapon.m_chain = 2;
+		player.m_otherWeaponList = new List<WeaponBase> {
+			weapon(Add<WeaponBasic>("MirrorWeapon", pt), basicBullet, 0.25f, side, up), weapon(Add<WeaponBasic>("MirrorWeapon", pt), basicBullet, 0.25f, -side, up) };
+		foreach (WeaponBase mirror in player.m_otherWeaponList) ((WeaponBasic)mirror).m_speed = 500f;
+		player.m_diedParticles = new[] { Add<ParticleSystem>("DiedParticle", pt), Add<ParticleSystem>("DiedParticle", pt), Add<ParticleSystem>("DiedParticle", pt) };
+
+		PowerUp power = Add<PowerUp>("PowerUp", world);
+		Circle(power, 40f);
+		power.m_powerSprite = Art("powerup_icon", power.transform);
+		power.m_glowEft = Art("powerup_glow", power.transform);
+
+		// Levels advance on meteors spawned; every kind is out by level 3.
+		LevelManager levels = Add<LevelManager>("LevelManager", root);
+		levels.m_levelList = new List<LevelData> {
+			Level(0, 0.9f, 1.3f, Meteor(ENEMY_TYPE.NORMAL, 90)),
+			Level(8, 0.8f, 1.2f, Meteor(ENEMY_TYPE.NORMAL, 100, 2), Meteor(ENEMY_TYPE.SIN_WAVE, 90)),
+			Level(20, 0.8f, 1.1f, Meteor(ENEMY_TYPE.NORMAL, 100, 2, 30, 2), Meteor(ENEMY_TYPE.SIN_WAVE, 90),
+				Meteor(ENEMY_TYPE.SPIRAL, 70), Meteor(ENEMY_TYPE.SPLITTER, 90)),
+			Level(40, 0.7f, 1f, Meteor(ENEMY_TYPE.NORMAL, 120, 3, 40, 3), Meteor(ENEMY_TYPE.SIN_WAVE, 100, 2, 20, 1),
+				Meteor(ENEMY_TYPE.SPIRAL, 80, 2), Meteor(ENEMY_TYPE.SPLITTER, 100, 1, 30, 1)),
+			Level(70, 0.6f, 0.9f, Meteor(ENEMY_TYPE.NORMAL, 140, 3, 50, 4), Meteor(ENEMY_TYPE.SIN_WAVE, 120, 2, 30, 2),
+				Meteor(ENEMY_TYPE.SPIRAL, 90, 2, 20, 1), Meteor(ENEMY_TYPE.SPLITTER, 120, 2, 40, 2)) };
+
+		// Powers unlock at the even ranks from 2 in POWER_UP_TYPE order; tiers II and III 20 and 40 ranks later.
+		PowerUpManager powers = Add<PowerUpManager>("PowerUpManager", root);
+		powers.m_powerUp = power;
+		powers.m_firstSpawnTurn = 3;
+		powers.m_minSpawnTurn = 6;
+		powers.m_maxSpawnTurn = 10;
+		powers.m_maxPowerTier = 3;
+		powers.m_tierIncrement = 20;
+		powers.m_powerDurations = new[] { 8f, 10f, 12f };
+		powers.m_powerDescs = new[] { "A lightning beam burns every meteor in its path.", "Fires a rapid stream of shots.",
+			"Two mirror ships fire beside yours.", "Shots burst into a shockwave that breaks nearby meteors.",
+			"Fires three shots in a spread.", "Each hit jumps on to the farthest meteors.", "Shots chase the nearest meteor.",
+			"A laser pierces every meteor in its line.", "The wall takes no damage.", "Slows down the meteors." };
+		int count = (int)POWER_UP_TYPE.TOTAL;
+		powers.m_powerUnlocks = new int[count];
+		powers.m_powerNames = new string[count];
+		for (int i = 0; i < count; i++) {
+			powers.m_powerUnlocks[i] = 2 + 2 * i;
+			powers.m_powerNames[i] = ((POWER_UP_TYPE)i).ToString().Replace('_', ' ');
+		}
+
+		GameManager gm = s_gameManager = Add<GameManager>("GameManager", root);
+		gm.m_radius = RADIUS;
+		gm.m_hp = 3;
+		gm.m_player = player;
+		gm.m_wall = wall;
+		gm.m_spawner = spawner;
+		gm.m_levelManager = levels;
+		gm.m_powerUpManager = powers;
+		gm.m_bgManager = bg;
+		gm.m_worldRoot = world;
+		gm.m_circleRoot = circle;
+		Transform hud = gm.transform;
+		gm.m_scoreLabel = Label("ScoreLabel", hud, 0f, 540f, "0");
+		gm.m_levelLabel = Add<UnityEngine.UI.Text>("LevelLabel", hud, 0f, 480f);
+		gm.m_instructionSprite = Art("instruction_finger", hud);
+		gm.m_instructionLabel = Label("InstructionLabel", gm.m_instructionSprite.transform, 0f, 90f, "TOUCH AND DRAG").transform;
+		gm.m_directionalRoot = Obj("Directional", hud);
+		Art("arrow_left", gm.m_directionalRoot.transform, -110f, down);
+		Art("arrow_right", gm.m_directionalRoot.transform, 110f, down).FlipY = true;
+		gm.m_gameoverOverlay = Art("gameover_overlay", hud);
+		gm.m_gameoverOverlay.color = new Color(1f, 0f, 0f, 0.6f);
+		gm.m_gameoverOverlay.gameObject.SetActive(false);
+	}
+}

@@ -1,0 +1,44 @@
+using UnityEngine;
+
+/// <summary>
+/// The shield round a meteor: Enemy makes it from m_shieldPrefab as a child at its centre. While up,
+/// a reflectable bullet that touches it is sent back the way it came.
+/// </summary>
+public class Shield : MonoBehaviour {
+	private bool m_isActivated;
+
+	public void InitShield(Enemy enemy)
+	{
+		transform.position = enemy.transform.position;
+		m_isActivated = true;
+		gameObject.SetActive(true);
+	}
+
+	public void Disable()
+	{
+		m_isActivated = false;
+		gameObject.SetActive(false);
+	}
+
+	private void OnTriggerEnter2D(Collider2D coll)
+	{
+		if (!IsActivated || !coll.gameObject.CompareTag("Bullet")) return;
+		BulletBase bullet = coll.gameObject.GetComponent<BulletBase>();
+		if (bullet == null || !bullet.IsReflectable) return;
+		// Only a bullet heading in is turned; one already on its way out passes.
+		Vector2 velocity = bullet.Velocity;
+		if (Vector2.Dot(velocity, (Vector2)(transform.position - coll.transform.position)) <= 0f) return;
+		// A chaser would steer straight back at its target, so it loses it.
+		BulletChaser chaser = bullet as BulletChaser;
+		if (chaser != null) chaser.SetChaserTarget(null);
+		bullet.SetDirection(-velocity.normalized);
+	}
+
+	/// <summary>
+	/// False once the shield drops or Enemy.DeactivateShield switches the object off.
+	/// </summary>
+	public bool IsActivated
+	{
+		get { return m_isActivated && gameObject.activeSelf; }
+	}
+}

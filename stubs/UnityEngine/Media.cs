@@ -1,0 +1,166 @@
+// Stand-in for the engine's rendering and media components: Renderer, MeshRenderer, SpriteRenderer,
+// ParticleSystem, AudioSource, AudioClip, Camera and WWW. No pixels or sound are produced: each keeps
+// the state the game reads back (enabled, colour, playing, clip, volume, time).
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+    public class Renderer : Component
+    {
+        public bool enabled { get; set; } = true;
+    }
+
+    public class MeshRenderer : Renderer { }
+
+    public class SpriteRenderer : Renderer
+    {
+        public Color color = Color.white;
+    }
+
+    public class ParticleSystem : Component
+    {
+        bool m_playing;
+        public Color startColor = Color.white;
+        public float time { get; private set; }
+        public bool isPlaying => m_playing;
+
+        public void Play(bool withChildren = true)
+        {
+            if (!m_playing) time = 0f;
+            m_playing = true;
+            if (withChildren) foreach (ParticleSystem p in Children()) p.Play(false);
+        }
+
+        public void Stop(bool withChildren = true)
+        {
+            m_playing = false;
+            if (withChildren) foreach (ParticleSystem p in Children()) p.Stop(false);
+        }
+
+        // Advances the system by t seconds (from the start when restart), as the engine does for a paused system.
+        public void Simulate(float t, bool withChildren = true, bool restart = true)
+        {
+            time = restart ? t : time + t;
+            if (withChildren) foreach (ParticleSystem p in Children()) p.Simulate(t, false, restart);
+        }
+
+        ParticleSystem[] Children() =>
+            Array.FindAll(GetComponentsInChildren<ParticleSystem>(), p => p != this);
+    }
+
+    public sealed class AudioClip : Object
+    {
+        public float length { get; private set; }
+        public int samples { get; private set; }
+        public int channels { get; private set; }
+        public int frequency { get; private set; }
+
+        AudioClip() { }
+
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+        {
+            if (frequency <= 0 || channels <= 0 || lengthSamples < 0) throw new ArgumentException("Invalid clip format");
+            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency,
+                                   length = (float)lengthSamples / frequency };
+        }
+    }
+
+    // Plays in real time; pitch changes the speed (a clip of length L at pitch p lasts L/|p|).
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip;
+        public float volume = 1f;
+        public float pitch = 1f;
+        public bool loop;
+        public bool playOnAwake = true;
+        float m_clipEnd = -1f, m_oneShotEnd = -1f;
+        bool m_playing;
+
+        public bool isPlaying
+        {
+            get
+            {
+                float now = Time.realtimeSinceStartup;
+                if (!enabled || !gameObject.activeInHierarchy) return false;
+                return m_playing && clip != null && (loop || now < m_clipEnd) || now < m_oneShotEnd;
+            }
+        }
+
+        float EndOf(AudioClip c) => Time.realtimeSinceStartup + c.length / Math.Max(Math.Abs(pitch), 1e-3f);
+
+        public void Play()
+        {
+            m_playing = clip != null && enabled && gameObject.activeInHierarchy;
+            if (m_playing) m_clipEnd = EndOf(clip);
+        }
+
+        public void Stop()
+        {
+            m_playing = false;
+            m_oneShotEnd = -1f;
+        }
+
+        public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
+        {
+            if (clip == null || !enabled || !gameObject.activeInHierarchy) return;
+            m_oneShotEnd = Math.Max(m_oneShotEnd, EndOf(clip));
+        }
+
+    }
+
+    public class Camera : Behaviour
+    {
+        public static Camera main
+        {
+            get
+            {
+                foreach (Camera c in Object.FindObjectsOfType<Camera>())
+                    if (c.enabled && c.CompareTag("MainCamera")) return c;
+                return null;
+            }
+        }
+
+        static Vector3 Centre => new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+
+        // One world unit is one pixel; the screen centre shows what the camera looks at; z is the camera's.
+        public Vector3 ScreenToWorldPoint(Vector3 p)
+        {
+            Vector3 w = transform.position + (p - Centre);
+            w.z = transform.position.z;
+            return w;
+        }
+
+        public Vector3 WorldToScreenPoint(Vector3 w)
+        {
+            Vector3 p = w - transform.position + Centre;
+            p.z = w.z - transform.position.z;
+            return p;
+        }
+    }
+
+    // Loads at once: a local file URL is checked on disk, anything else is taken as fetched.
+    public class WWW
+    {
+        public string url { get; }
+        public string error { get; }
+        public bool isDone => true;
+
+        public WWW(string url)
+        {
+            this.url = url;
+            if (url != null && url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
+            {
+                string path = Uri.UnescapeDataString(url.Substring(7)), bare = path.TrimStart('/');
+                if (!File.Exists(bare) && !File.Exists("/" + bare)) error = "Couldn't open file " + path;
+            }
+        }
+
+        // The placeholder clip is named after the file; no sound data exists.
+        public AudioClip GetAudioClip(bool threeD = false)
+        {
+            string name = Path.GetFileNameWithoutExtension(url ?? "");
+            return AudioClip.Create(name, 0, 1, 44100, false);
+        }
+    }
+}
