@@ -63,6 +63,7 @@ public class EndMenu : MenuBase
         m_leaderboardUI.OnMoreLeaderboardClicked += OnMoreLeaderboardCallback;
         m_leaderboardUI.gameObject.SetActive(false);
 
+        m_rankUpMenu.Init();
         m_rankUpMenu.OnRankUpMenuShown += OnRankUpMenuShown;
         m_rankUpMenu.OnRankUpMenuDismiss += OnRankUpMenuDismiss;
 
@@ -557,6 +558,12 @@ public class EndMenu : MenuBase
 
     public override void AndroidBackButtonClicked()
     {
+        // The rank-up screen is not on the menu stack; while it shows, the back key is its own.
+        if (m_rankUpMenu.gameObject.activeSelf)
+        {
+            m_rankUpMenu.AndroidBackButtonClicked();
+            return;
+        }
         QuitButtonClicked(null);
     }
 }

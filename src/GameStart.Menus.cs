@@ -108,7 +108,7 @@ public static partial class GameStart {
 		RankUpMenu up = end.m_rankUpMenu = Hidden(Add<RankUpMenu>("RankUpMenu", ui));
 		t = up.transform;
 		up.m_overlay = Spr("Overlay", t);
-		up.m_overlay.color = new Color(0f, 0f, 0f, 0f);
+		up.m_overlay.color = new Color(0f, 0f, 0f, 0.8f);
 		up.m_rankTitle = Label("RankTitle", t, 0f, 260f, "LEVEL UP");
 		Transform ranks = Obj("Ranks", t, 0f, 120f).transform;
 		up.m_rankLabel = Label("RankLabel", ranks, 0f, 0f);

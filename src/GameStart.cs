@@ -3,12 +3,13 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The game's scene, built in code: everything is made under an inactive root and wired, then the
-/// root is activated so Awake, OnEnable and Start run in hierarchy order.
+/// The game's scene, built in code: everything is made under an inactive root and wired, then it is
+/// activated so Awake, OnEnable and Start run in hierarchy order, as in a loaded scene.
 /// </summary>
 public static partial class GameStart {
 	static GameManager s_gameManager;
 	static Player s_player;
+	static readonly List<Transform> s_topLevel = new List<Transform>();
 
 	const float RADIUS = 275f;
 
@@ -16,9 +17,16 @@ public static partial class GameStart {
 	public static void Load() {
 		GameObject root = new GameObject("Scene");
 		root.SetActive(false);
+		s_topLevel.Clear();
 		BuildWorld(root.transform);
 		BuildMenus(root.transform);
+		// Managers kept across scene loads are top-level objects: the services wake first, the menus last.
+		foreach (Transform t in s_topLevel) t.SetParent(null, false);
+		Transform menus = root.GetComponentInChildren<MenuManager>(true).transform;
+		menus.gameObject.SetActive(false);
+		menus.SetParent(null, false);
 		root.SetActive(true);
+		menus.gameObject.SetActive(true);
 	}
 
 	static GameObject Obj(string name, Transform parent, float x = 0f, float y = 0f) {
@@ -83,6 +91,28 @@ public static partial class GameStart {
 		col.isTrigger = true;
 	}
 
+	static T Shot<T>(Transform prefabs, float radius = 12f) where T : BulletBase {
+		T b = Skin(Add<T>(typeof(T).Name, prefabs), typeof(T).Name, "Bullet");
+		if (radius > 0f) Circle(b, radius);
+		else Beam(b, RADIUS - 30f);
+		return b;
+	}
+
+	static T Gun<T>(string name, Transform player, GameObject bullet, float delay, float x = 0f, float y = -RADIUS) where T : WeaponBase {
+		T w = Skin(Add<T>(name, player, x, y), "ship");
+		w.m_bulletPrefab = bullet;
+		w.m_spawnDelay = delay;
+		w.m_burstSprite = Art("ship_burst", w.transform, 0f, 30f);
+		return w;
+	}
+
+	static GameObject Rock<T>(Transform prefabs, Shield shield) where T : Enemy {
+		T e = Skin(Add<T>(typeof(T).Name, prefabs), "meteor01", "Enemy");
+		Circle(e, 25f);
+		e.m_shieldPrefab = shield.gameObject;
+		return e.gameObject;
+	}
+
 	static ParticleUnscaledTimer Particles(string name, Transform parent) {
 		return Add<ParticleSystem>(name, parent).gameObject.AddComponent<ParticleUnscaledTimer>();
 	}
@@ -115,19 +145,18 @@ public static partial class GameStart {
 
 		// Rank r needs 5r exp; medals at the odd ranks 3..33, power-ups at the even ranks 2..20.
 		PlayerData data = Add<PlayerData>("PlayerData", root);
+		s_topLevel.Add(data.transform);
 		data.m_expReqList = new int[60];
 		for (int i = 0; i < data.m_expReqList.Length; i++) data.m_expReqList[i] = 5 * (i + 1);
 		data.m_badgeReqList = new int[16];
 		for (int i = 0; i < data.m_badgeReqList.Length; i++) data.m_badgeReqList[i] = 3 + 2 * i;
 
 		// Services after PlayerData (its Start hears the online score): sign-ins, store and ads start as they wake.
-		Add<PlayFabManager>("PlayFabManager", root);
-		Add<GSManager>("GSManager", root);
-		Add<FBManager>("FBManager", root);
-		Add<AdManager>("AdManager", root);
-		Add<IAPManager>("IAPManager", root);
+		foreach (Type service in new[] { typeof(PlayFabManager), typeof(GSManager), typeof(FBManager), typeof(AdManager), typeof(IAPManager) })
+			s_topLevel.Add(Obj(service.Name, root).AddComponent(service).transform);
 
 		AudioManager audio = Add<AudioManager>("AudioManager", root);
+		s_topLevel.Add(audio.transform);
 		AudioMapper mapper = audio.m_mapper = audio.gameObject.AddComponent<AudioMapper>();
 		mapper.m_audioManager = audio;
 		audio.m_sfxSource = audio.gameObject.AddComponent<AudioSource>();
@@ -191,32 +220,19 @@ public static partial class GameStart {
 		// Meteors, one prefab per ENEMY_TYPE in order, sharing the shield prefab.
 		Shield shield = Skin(Add<Shield>("Shield", prefabs), "shield");
 		Circle(shield, 45f);
-		Func<Enemy, GameObject> meteor = e => {
-			Circle(Skin(e, "meteor01", "Enemy"), 25f);
-			e.m_shieldPrefab = shield.gameObject;
-			return e.gameObject;
-		};
 		EnemySpawner spawner = Skin(Add<EnemySpawner>("Spawner", world), "spawner", "Spawner");
 		Circle(spawner, 30f);
-		spawner.m_enemyPrefabs = new List<GameObject> { meteor(Add<Enemy>("Meteor", prefabs)), meteor(Add<EnemySin>("MeteorSin", prefabs)),
-			meteor(Add<EnemySpiral>("MeteorSpiral", prefabs)), meteor(Add<EnemySplit>("MeteorSplit", prefabs)) };
+		spawner.m_enemyPrefabs = new List<GameObject> { Rock<Enemy>(prefabs, shield), Rock<EnemySin>(prefabs, shield),
+			Rock<EnemySpiral>(prefabs, shield), Rock<EnemySplit>(prefabs, shield) };
 
 		// Bullets: round shots, and beams reaching from the ring to the spawner.
-		float beam = RADIUS - 30f;
-		GameObject basicBullet = Circle(Skin(Add<BulletBasic>("BulletBasic", prefabs), "bullet_basic", "Bullet"), 12f).gameObject;
-		BulletChaser chaser = Skin(Add<BulletChaser>("BulletChaser", prefabs), "bullet_chaser", "Bullet");
-		Circle(chaser, 12f);
+		GameObject basicShot = Shot<BulletBasic>(prefabs).gameObject;
+		BulletChaser chaser = Shot<BulletChaser>(prefabs);
 		chaser.m_tracker = Art<tk2dTiledSprite>("eft_tracker", chaser.transform);
-		BulletLightning bolts = Skin(Add<BulletLightning>("BulletLightning", prefabs), "bullet_lightning", "Bullet");
-		Beam(bolts, beam);
-		BulletLaser beams = Skin(Add<BulletLaser>("BulletLaser", prefabs), "bullet_laser", "Bullet");
-		Beam(beams, beam);
-		BulletShockwave bomb = Skin(Add<BulletShockwave>("BulletShockwave", prefabs), "bullet_explosion", "Bullet");
-		Circle(bomb, 12f);
+		BulletShockwave bomb = Shot<BulletShockwave>(prefabs);
 		bomb.m_shockwave = Art("eft_shockwave", bomb.transform).gameObject.AddComponent<Shockwave>();
 		bomb.m_shockwave.gameObject.AddComponent<tk2dSpriteAnimator>().DefaultClipName = "shockwave";
 		Circle(bomb.m_shockwave, 0f);
-		GameObject chainBullet = Circle(Skin(Add<BulletChainLightning>("BulletChainLightning", prefabs), "bullet_link", "Bullet"), 12f).gameObject;
 
 		// The player: the root turns, the ship sits on the ring below the centre at zero turn.
 		Player player = s_player = Skin(Add<Player>("Player", world), "player_ring", "PlayerRing");
@@ -225,38 +241,35 @@ public static partial class GameStart {
 		player.m_centerPoint = Obj("Ship", pt, 0f, -RADIUS).transform;
 		player.m_centerPoint.tag = "Player";
 		Circle(player.m_centerPoint, 60f);
-		Func<WeaponBase, GameObject, float, float, float, WeaponBase> weapon = (w, bullet, delay, x, y) => {
-			Skin(w, "ship");
-			w.transform.localPosition = new Vector3(x, y, 0f);
-			w.m_bulletPrefab = bullet;
-			w.m_spawnDelay = delay;
-			w.m_burstSprite = Art("ship_burst", w.transform, 0f, 30f);
-			return w;
-		};
-		float down = -RADIUS, side = RADIUS * 0.866f, up = RADIUS * 0.5f;
-		WeaponBasic basic = player.m_basicWeapon = (WeaponBasic)weapon(Add<WeaponBasic>("BasicWeapon", pt), basicBullet, 0.25f, 0f, down);
+		WeaponBasic basic = player.m_basicWeapon = Gun<WeaponBasic>("BasicWeapon", pt, basicShot, 0.25f);
 		basic.m_speed = 500f;
 		player.m_highlightArea = Art("ship_highlight", basic.transform, 0f, 60f);
 		player.m_shipTrail = Add<ParticleSystem>("ShipTrail", basic.transform, 0f, -20f);
-		player.m_machineWeapon = (WeaponBasic)weapon(Add<WeaponBasic>("MachineGun", pt), basicBullet, 0.1f, 0f, down);
+		player.m_machineWeapon = Gun<WeaponBasic>("MachineGun", pt, basicShot, 0.1f);
 		player.m_machineWeapon.m_speed = 700f;
-		player.m_chaserWeapon = (WeaponChaser)weapon(Add<WeaponChaser>("ChaserWeapon", pt), chaser.gameObject, 0.3f, 0f, down);
+		player.m_chaserWeapon = Gun<WeaponChaser>("ChaserWeapon", pt, chaser.gameObject, 0.3f);
 		player.m_chaserWeapon.m_speed = 400f;
-		player.m_lightningWeapon = (WeaponLightning)weapon(Add<WeaponLightning>("LightningWeapon", pt), bolts.gameObject, 0.05f, 0f, down);
-		player.m_lightningWeapon.m_targetPoint = Obj("Target", player.m_lightningWeapon.transform, 0f, beam).transform;
-		player.m_laserWeapon = (WeaponLaser)weapon(Add<WeaponLaser>("LaserWeapon", pt), beams.gameObject, 0.15f, 0f, down);
-		player.m_shockwaveWeapon = (WeaponShockwave)weapon(Add<WeaponShockwave>("ShockwaveWeapon", pt), bomb.gameObject, 0.4f, 0f, down);
+		player.m_lightningWeapon = Gun<WeaponLightning>("LightningWeapon", pt, Shot<BulletLightning>(prefabs, 0f).gameObject, 0.05f);
+		player.m_lightningWeapon.m_targetPoint = Obj("Target", player.m_lightningWeapon.transform, 0f, RADIUS - 30f).transform;
+		player.m_laserWeapon = Gun<WeaponLaser>("LaserWeapon", pt, Shot<BulletLaser>(prefabs, 0f).gameObject, 0.15f);
+		player.m_shockwaveWeapon = Gun<WeaponShockwave>("ShockwaveWeapon", pt, bomb.gameObject, 0.4f);
 		player.m_shockwaveWeapon.m_speed = 400f;
 		player.m_shockwaveWeapon.m_shockwaveMaxRadius = 120f;
-		player.m_shotgunWeapon = (WeaponShotgun)weapon(Add<WeaponShotgun>("ShotgunWeapon", pt), basicBullet, 0.35f, 0f, down);
+		player.m_shotgunWeapon = Gun<WeaponShotgun>("ShotgunWeapon", pt, basicShot, 0.35f);
 		player.m_shotgunWeapon.m_speed = 500f;
-		player.m_chainLightningWeapon = (WeaponChainLightning)weapon(Add<WeaponChainLightning>("ChainLightningWeapon", pt), chainBullet, 0.3f, 0f, down);
+		player.m_chainLightningWeapon = Gun<WeaponChainLightning>("ChainLightningWeapon", pt, Shot<BulletChainLightning>(prefabs).gameObject, 0.3f);
 		player.m_chainLightningWeapon.m_speed = 500f;
 		player.m_chainLightningWeapon.m_chain = 2;
-		player.m_otherWeaponList = new List<WeaponBase> {
-			weapon(Add<WeaponBasic>("MirrorWeapon", pt), basicBullet, 0.25f, side, up), weapon(Add<WeaponBasic>("MirrorWeapon", pt), basicBullet, 0.25f, -side, up) };
-		foreach (WeaponBase mirror in player.m_otherWeaponList) ((WeaponBasic)mirror).m_speed = 500f;
-		player.m_diedParticles = new[] { Add<ParticleSystem>("DiedParticle", pt), Add<ParticleSystem>("DiedParticle", pt), Add<ParticleSystem>("DiedParticle", pt) };
+		// Mirror images a third of the ring either side; a died particle for the ship and each mirror.
+		player.m_otherWeaponList = new List<WeaponBase>();
+		player.m_diedParticles = new ParticleSystem[3];
+		for (int i = 0; i < 3; i++) {
+			player.m_diedParticles[i] = Add<ParticleSystem>("DiedParticle", pt);
+			if (i == 0) continue;
+			WeaponBasic mirror = Gun<WeaponBasic>("MirrorWeapon", pt, basicShot, 0.25f, (i == 1 ? 1f : -1f) * RADIUS * 0.866f, RADIUS * 0.5f);
+			mirror.m_speed = 500f;
+			player.m_otherWeaponList.Add(mirror);
+		}
 
 		PowerUp power = Add<PowerUp>("PowerUp", world);
 		Circle(power, 40f);
@@ -275,7 +288,7 @@ public static partial class GameStart {
 			Level(70, 0.6f, 0.9f, Meteor(ENEMY_TYPE.NORMAL, 140, 3, 50, 4), Meteor(ENEMY_TYPE.SIN_WAVE, 120, 2, 30, 2),
 				Meteor(ENEMY_TYPE.SPIRAL, 90, 2, 20, 1), Meteor(ENEMY_TYPE.SPLITTER, 120, 2, 40, 2)) };
 
-		// Powers unlock at the even ranks from 2 in POWER_UP_TYPE order; tiers II and III 20 and 40 ranks later.
+		// Powers unlock at the even ranks 2..20 (machine gun, metal wall and time slow first); tiers II and III 20 and 40 ranks later.
 		PowerUpManager powers = Add<PowerUpManager>("PowerUpManager", root);
 		powers.m_powerUp = power;
 		powers.m_firstSpawnTurn = 3;
@@ -289,16 +302,12 @@ public static partial class GameStart {
 			"Fires three shots in a spread.", "Each hit jumps on to the farthest meteors.", "Shots chase the nearest meteor.",
 			"A laser pierces every meteor in its line.", "The wall takes no damage.", "Slows down the meteors." };
 		int count = (int)POWER_UP_TYPE.TOTAL;
-		powers.m_powerUnlocks = new int[count];
+		powers.m_powerUnlocks = new[] { 18, 2, 14, 12, 8, 16, 10, 20, 4, 6 };
 		powers.m_powerNames = new string[count];
-		for (int i = 0; i < count; i++) {
-			powers.m_powerUnlocks[i] = 2 + 2 * i;
-			powers.m_powerNames[i] = ((POWER_UP_TYPE)i).ToString().Replace('_', ' ');
-		}
+		for (int i = 0; i < count; i++) powers.m_powerNames[i] = ((POWER_UP_TYPE)i).ToString().Replace('_', ' ');
 
 		GameManager gm = s_gameManager = Add<GameManager>("GameManager", root);
 		gm.m_radius = RADIUS;
-		gm.m_hp = 3;
 		gm.m_player = player;
 		gm.m_wall = wall;
 		gm.m_spawner = spawner;
@@ -309,12 +318,12 @@ public static partial class GameStart {
 		gm.m_circleRoot = circle;
 		Transform hud = gm.transform;
 		gm.m_scoreLabel = Label("ScoreLabel", hud, 0f, 540f, "0");
-		gm.m_levelLabel = Add<UnityEngine.UI.Text>("LevelLabel", hud, 0f, 480f);
+		gm.m_levelLabel = Add<UnityEngine.UI.Text>("LevelLabel", gm.m_scoreLabel.transform, 0f, -60f);
 		gm.m_instructionSprite = Art("instruction_finger", hud);
 		gm.m_instructionLabel = Label("InstructionLabel", gm.m_instructionSprite.transform, 0f, 90f, "TOUCH AND DRAG").transform;
 		gm.m_directionalRoot = Obj("Directional", hud);
-		Art("arrow_left", gm.m_directionalRoot.transform, -110f, down);
-		Art("arrow_right", gm.m_directionalRoot.transform, 110f, down).FlipY = true;
+		Art("arrow_left", gm.m_directionalRoot.transform, -110f, -RADIUS);
+		Art("arrow_right", gm.m_directionalRoot.transform, 110f, -RADIUS);
 		gm.m_gameoverOverlay = Art("gameover_overlay", hud);
 		gm.m_gameoverOverlay.color = new Color(1f, 0f, 0f, 0.6f);
 		gm.m_gameoverOverlay.gameObject.SetActive(false);

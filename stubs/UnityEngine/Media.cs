@@ -106,7 +106,6 @@ namespace UnityEngine
             if (clip == null || !enabled || !gameObject.activeInHierarchy) return;
             m_oneShotEnd = Math.Max(m_oneShotEnd, EndOf(clip));
         }
-
     }
 
     public class Camera : Behaviour
