@@ -60,6 +60,12 @@ public class PlayFabManager : MonoSingleton<PlayFabManager>
     }
     public void UpdateTopScore(int score, bool markPending)
     {
+        // A cheater's score is never sent.
+        if (MonoSingleton<PlayerData>.Instance.GetIsCheater())
+        {
+            Debug.LogWarning("PlayFab top score not sent: the player is flagged a cheater");
+            return;
+        }
         if (markPending)
         {
             MonoSingleton<PlayerData>.Instance.SetIsSubmitTopScore(true, score);

@@ -9,7 +9,8 @@ public sealed class GameHost : IDisposable {
     public readonly string DataPath;
     public readonly StringWriter Log = new StringWriter();
 
-    public GameHost(string dataPath = null, string deviceId = "test-device") {
+    // beforeBoot: runs after the reset, before the game starts (e.g. to set a stand-in's price).
+    public GameHost(string dataPath = null, string deviceId = "test-device", Action beforeBoot = null) {
         EngineHost.Reset();
         ResetStatics();
         DataPath = dataPath ?? Directory.CreateTempSubdirectory("game-test").FullName;
@@ -17,14 +18,16 @@ public sealed class GameHost : IDisposable {
         EngineHost.DeviceId = deviceId;
         EngineHost.LogWriter = Log;
         EngineHost.Seed(7);
+        if (beforeBoot != null) beforeBoot();
         EngineHost.Boot(typeof(GameManager).Assembly);
         EngineHost.Frame();
     }
 
-    // The game's plain singletons (GameSession, NotificationManager) outlive a scene; a fresh one per test.
+    // The game's plain singletons (GameSession, NotificationManager) and IAPManager's store outlive a scene; fresh ones per test.
     static void ResetStatics() {
-        foreach (Type t in new[] { typeof(Singleton<GameSession>), typeof(Singleton<NotificationManager>) })
-            t.GetField("m_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        foreach ((Type t, string f) in new[] { (typeof(Singleton<GameSession>), "m_instance"), (typeof(Singleton<NotificationManager>), "m_instance"),
+            (typeof(IAPManager), "m_StoreController"), (typeof(IAPManager), "m_StoreExtensionProvider") })
+            t.GetField(f, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
     }
 
     public void Wait(float seconds) { EngineHost.Advance(seconds); }
@@ -37,9 +40,33 @@ public sealed class GameHost : IDisposable {
         return true;
     }
 
+    // The host's touch/drag at a world point (the ring's centre is 0 0) or on the ship, held until Release.
+    public void Touch(Vector3 world) { EngineHost.Touch(Camera.main.WorldToScreenPoint(world)); EngineHost.Frame(); }
+    public void TouchShip() { Touch(GameObject.FindGameObjectWithTag("Player").transform.position); }
+    public void Release() { EngineHost.Release(); EngineHost.Frame(); }
+
     public string Label(string name) {
         tk2dTextMesh t = Object.FindObjectsOfType<tk2dTextMesh>().FirstOrDefault(m => m.name == name);
-        return t == null ? null : t.text;
+        UnityEngine.UI.Text u = Object.FindObjectsOfType<UnityEngine.UI.Text>().FirstOrDefault(m => m.name == name);
+        return t != null ? t.text : u != null ? u.text : null;
+    }
+
+    // A round that ends with this score: restart, touch the ship (play starts), score, lose all HP, decline the revive.
+    public void EndRound(int score) {
+        MonoSingleton<GameManager>.Instance.ResetGame();
+        TouchShip();
+        Release();
+        Singleton<GameSession>.Instance.SetScore(score);
+        Singleton<GameSession>.Instance.SetHP(0);
+        Wait(2f);
+        Tap("CancelButton");
+        Wait(1f);
+    }
+
+    // The device's Facebook user (facebook.json for the Facebook stand-in); friends as id, name pairs.
+    public void Facebook(string id, string name, params string[] friends) {
+        var list = Enumerable.Range(0, friends.Length / 2).Select(i => new { id = friends[2 * i], name = friends[2 * i + 1] });
+        File.WriteAllText(Path.Combine(DataPath, "facebook.json"), System.Text.Json.JsonSerializer.Serialize(new { id, name, friends = list }));
     }
 
     public void Dispose() { EngineHost.Reset(); }

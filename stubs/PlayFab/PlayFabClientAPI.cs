@@ -81,8 +81,11 @@ namespace PlayFab
 
         public static void LoginWithCustomID(LoginWithCustomIDRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback)
         {
-            Call(false, (players, me) => Login(players, players.Find(p => p.CustomId == Need(request.CustomId, "CustomId")), request.CreateAccount,
-                p => p.CustomId = request.CustomId), resultCallback, errorCallback);
+            Call(false, (players, me) =>
+            {
+                string id = Need(request.CustomId, "CustomId");
+                return Login(players, players.Find(p => p.CustomId == id), request.CreateAccount, p => p.CustomId = id);
+            }, resultCallback, errorCallback);
         }
 
         public static void LoginWithFacebook(LoginWithFacebookRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback)
