@@ -383,6 +383,7 @@ public class LeaderboardUI : UIBase
 		else
 		{
 			// Other link failures drop cached friends and the Facebook session.
+			MonoSingleton<MenuManager>.Instance.HidePopupMenu();
 			MonoSingleton<PlayFabManager>.Instance.ClearFriendLeaderboardList();
 			MonoSingleton<FBManager>.Instance.LogoutFB();
 
@@ -427,6 +428,11 @@ public class LeaderboardUI : UIBase
 		{
 			// now link the account with playfab
 			MonoSingleton<PlayFabManager>.Instance.LinkWithFacebook( token );
+		}
+		else
+		{
+			// A cancelled or failed login takes its processing popup down.
+			MonoSingleton<MenuManager>.Instance.HidePopupMenu();
 		}
 	}
 
