@@ -69,5 +69,16 @@ public sealed class GameHost : IDisposable {
         File.WriteAllText(Path.Combine(DataPath, "facebook.json"), System.Text.Json.JsonSerializer.Serialize(new { id, name, friends = list }));
     }
 
+    // Another phone on the same PlayFab title: a save of its own and a copy of this one's playfab.json.
+    public GameHost Phone(string device) {
+        string path = Directory.CreateTempSubdirectory("game-test").FullName;
+        File.Copy(Path.Combine(DataPath, "playfab.json"), Path.Combine(path, "playfab.json"));
+        return new GameHost(path, device);
+    }
+
+    public static bool Touchable(string name) {
+        return Object.FindObjectsOfType<tk2dUIItem>().Any(i => i.name == name && i.IsTouchable);
+    }
+
     public void Dispose() { EngineHost.Reset(); }
 }

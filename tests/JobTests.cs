@@ -16,10 +16,6 @@ public class JobTests {
     static AudioSource Music { get { return MonoSingleton<AudioManager>.Instance.m_bgmSource; } }
     static int Score { get { return Singleton<GameSession>.Instance.GetScore(); } }
 
-    static bool Can(string button) {
-        return Object.FindObjectsOfType<tk2dUIItem>().Any(i => i.name == button && i.IsTouchable);
-    }
-
     // Runs frames until done() (true) or the time is up (false).
     static bool Until(Func<bool> done, float seconds) {
         for (float t = 0f; t < seconds && !done(); t += EngineHost.FrameStep) EngineHost.Frame();
@@ -58,7 +54,7 @@ public class JobTests {
         }
         using (GameHost game = new GameHost(data)) {
             game.Wait(1f);
-            foreach (string b in new[] { "PlayButton", "SettingsButton", "LeaderboardButton", "AchievementsButton" }) Assert.True(Can(b), b);
+            foreach (string b in new[] { "PlayButton", "SettingsButton", "LeaderboardButton", "AchievementsButton" }) Assert.True(GameHost.Touchable(b), b);
             Assert.Equal("LEVEL 2", game.Label("RankLabel"));
             Assert.True(MonoSingleton<GSManager>.Instance.IsAuthenticated);
             Assert.True(Facebook.Unity.FB.IsInitialized);
@@ -87,7 +83,7 @@ public class JobTests {
             Assert.True(Until(() => Object.FindObjectsOfType<BulletBase>().Any(b => b.Velocity.y < -1f), 1f)); // shots fly to the centre
             Assert.True(Steer(game, () => Score == 1, 10f));
             Assert.Equal("1", game.Label("ScoreLabel"));
-            Assert.True(Until(() => Can("CancelButton"), 15f)); // the ship stays: a meteor passes the wall, the round ends
+            Assert.True(Until(() => GameHost.Touchable("CancelButton"), 15f)); // the ship stays: a meteor passes the wall, the round ends
         }
     }
 
@@ -97,7 +93,7 @@ public class JobTests {
             Assert.Equal("LEVEL 1", game.Label("LevelLabel"));
             Assert.True(Steer(game, () => game.Label("LevelLabel") == "LEVEL 2", 15f));
             Assert.True(Steer(game, () => Object.FindObjectOfType<EnemySin>() != null, 10f)); // level 2's meteors
-            Assert.True(Until(() => Can("CancelButton"), 15f));
+            Assert.True(Until(() => GameHost.Touchable("CancelButton"), 15f));
             game.Tap("CancelButton");
             Assert.True(Until(() => game.Tap("RestartButton") && Menus.MenuState == MENU_STATE.GAMEPLAY, 10f)); // a new round
             game.TouchShip();
@@ -155,7 +151,7 @@ public class JobTests {
             Play(game);
             game.Release();
             game.Wait(0.5f); // a brief lift does not pause
-            Assert.False(Can("MusicButton"));
+            Assert.False(GameHost.Touchable("MusicButton"));
             game.Wait(0.6f);
             Assert.Equal("BEST: 7", game.Label("TopScoreLabel"));
             Assert.True(Music.isPlaying);
@@ -168,7 +164,7 @@ public class JobTests {
             game.Wait(1.2f);
             game.Tap("QuitButton");
             game.Wait(0.5f);
-            Assert.True(Can("PlayButton"));
+            Assert.True(GameHost.Touchable("PlayButton"));
             Assert.Equal(1, InterstitialAd.ShownCount);
         }
         using (GameHost game = new GameHost(data)) {
@@ -181,7 +177,7 @@ public class JobTests {
     public void Job07_ReviveKeepsScoreThenSecondGameOverEnds() {
         using (GameHost game = Play()) {
             Assert.True(Steer(game, () => Score >= 2, 15f));
-            Assert.True(Until(() => Can("ReviveAdButton"), 15f));
+            Assert.True(Until(() => GameHost.Touchable("ReviveAdButton"), 15f));
             int score = Score;
             Assert.Equal("SCORE: " + score, Menus.m_reviveMenu.m_scoreLabel.text);
             game.Tap("ReviveAdButton");
@@ -192,8 +188,8 @@ public class JobTests {
             Assert.True(Until(() => Menus.MenuState != MENU_STATE.GAMEPLAY, 20f));
             game.Wait(0.5f);
             Assert.Equal(MENU_STATE.END_MENU, Menus.MenuState);
-            Assert.True(Can("RestartButton"));
-            Assert.False(Can("ReviveAdButton"));
+            Assert.True(GameHost.Touchable("RestartButton"));
+            Assert.False(GameHost.Touchable("ReviveAdButton"));
         }
     }
 
@@ -201,7 +197,7 @@ public class JobTests {
     public void Job08_EndMenuScoreBestAndRankUp() {
         using (GameHost game = Play()) {
             Assert.True(Steer(game, () => Score >= 6, 20f)); // 5 exp makes rank 2
-            Assert.True(Until(() => Can("CancelButton"), 15f));
+            Assert.True(Until(() => GameHost.Touchable("CancelButton"), 15f));
             game.Tap("CancelButton");
             int score = Score;
             EndMenu end = Menus.m_endMenu;
@@ -232,7 +228,7 @@ public class JobTests {
             Assert.False(sfx.isPlaying);
             game.TouchShip();
             Assert.True(Until(() => sfx.isPlaying, 1f)); // the gun's shots
-            Assert.True(Until(() => Can("CancelButton"), 15f));
+            Assert.True(Until(() => GameHost.Touchable("CancelButton"), 15f));
             game.Wait(0.6f);
             Assert.Equal(0.3f, Music.volume, 3); // turned down under the revive menu
             game.Tap("CancelButton");

@@ -14,7 +14,6 @@ public class OnlineJobTests {
     static PlayerData Data { get { return MonoSingleton<PlayerData>.Instance; } }
     static MENU_STATE Menu { get { return MonoSingleton<MenuManager>.Instance.MenuState; } }
 
-    static bool Touchable(string name) { return Object.FindObjectsOfType<tk2dUIItem>().Any(i => i.name == name && i.IsTouchable); }
     static string Text(string name) { return Object.FindObjectsOfType<UnityEngine.UI.Text>().First(t => t.name == name).text; }
     static void Type(string text) { Object.FindObjectOfType<UnityEngine.UI.InputField>().text = text; }
     static void Back() { EngineHost.PressKey(KeyCode.Escape); EngineHost.Frame(); }
@@ -31,7 +30,7 @@ public class OnlineJobTests {
     static int Play(GameHost g, int aim) {
         g.Tap("PlayButton");
         Touch(Ship());
-        for (int n = 0; !Touchable("CancelButton") && n < 3000; n++) {
+        for (int n = 0; !GameHost.Touchable("CancelButton") && n < 3000; n++) {
             Enemy e = Object.FindObjectsOfType<Enemy>().OrderByDescending(m => m.transform.position.magnitude).FirstOrDefault();
             if (e != null && Singleton<GameSession>.Instance.GetScore() < aim) Touch(e.transform.position.normalized * 275f);
             else EngineHost.Frame();
@@ -64,12 +63,6 @@ public class OnlineJobTests {
     }
 
     // Another phone on the same PlayFab title: its own data folder with the title's players copied over.
-    static GameHost Phone(GameHost from, string device) {
-        string path = Directory.CreateTempSubdirectory("game-test").FullName;
-        File.Copy(Path.Combine(from.DataPath, "playfab.json"), Path.Combine(path, "playfab.json"));
-        return new GameHost(path, device);
-    }
-
     [Fact]
     public void Job09_RemoveAds_StorePrice_DeclinedThenPaid_X2ExpNoAds() {
         using (GameHost g = new GameHost(beforeBoot: () => StandardPurchasingModule.Instance().Price = "$2.49")) {
@@ -88,7 +81,7 @@ public class OnlineJobTests {
             g.Tap("YesButton");
             Assert.Equal("Purchase Success", g.Label("DescLabel"));
             Assert.True(Data.GetIsRemoveAds());
-            Assert.False(Touchable("RemoveAdsButton"));
+            Assert.False(GameHost.Touchable("RemoveAdsButton"));
             g.Tap("NoButton");
             g.Tap("QuitButton");
             g.Wait(1f);
@@ -113,9 +106,9 @@ public class OnlineJobTests {
             bob.Tap("FriendsTab");
             Assert.True(bob.Tap("FBConnectButton"));
             bob.Wait(1f);
-            Assert.False(Touchable("FBConnectButton"));
+            Assert.False(GameHost.Touchable("FBConnectButton"));
 
-            using (GameHost ann = Phone(bob, "ann")) {
+            using (GameHost ann = bob.Phone("ann")) {
                 ann.Facebook("10", "Ann Smith", "20", "Bob Builder");
                 ann.Wait(1f);
                 int score = Round(ann, 1);
@@ -129,7 +122,7 @@ public class OnlineJobTests {
                 Assert.DoesNotContain(Rows(), r => r.m_name.text.StartsWith("Bobby"));
                 Assert.True(ann.Tap("FBConnectButton"));
                 ann.Wait(1f);
-                Assert.False(Touchable("FBConnectButton"));
+                Assert.False(GameHost.Touchable("FBConnectButton"));
                 Assert.Contains(Rows(), r => r.m_name.text == "Bobby - Bob Builder");
                 Assert.False(MonoSingleton<MenuManager>.Instance.IsPopupActive);
             }
@@ -164,7 +157,7 @@ public class OnlineJobTests {
             g.Wait(1f);
             g.Tap("SettingsButton");
             Assert.Equal("SETTINGS", g.Label("SettingTitle"));
-            Assert.False(Touchable("RestoreButton"));
+            Assert.False(GameHost.Touchable("RestoreButton"));
 
             g.Tap("FollowUsButton");
             Assert.Equal("FOLLOW US", g.Label("SettingTitle"));
@@ -207,7 +200,7 @@ public class OnlineJobTests {
             Assert.Equal(MENU_STATE.MAIN_MENU, Menu);
 
             // the name is the title's now: another player is refused it, with the service's error shown
-            using (GameHost other = Phone(g, "other")) {
+            using (GameHost other = g.Phone("other")) {
                 other.Wait(1f);
                 Assert.Equal("Name not available", Rename(other, "ann2"));
             }

@@ -19,14 +19,6 @@ public class RuleTests {
     static string MyId() { return Online.GetLeaderboardList(LEADERBOARD_TYPE.AROUND).Single(Online.IsPlayerStat).PlayFabId; }
 
     // Another phone on the same PlayFab title: own data folder, the title's players copied over.
-    static GameHost Phone(GameHost from, string device) {
-        string path = Directory.CreateTempSubdirectory("game-test").FullName;
-        File.Copy(Path.Combine(from.DataPath, "playfab.json"), Path.Combine(path, "playfab.json"));
-        GameHost game = new GameHost(path, device);
-        game.Wait(0.5f);
-        return game;
-    }
-
     static void ConnectFacebook(GameHost game) {
         game.Tap("FriendsTab");
         Assert.True(game.Tap("FBConnectButton"));
@@ -326,7 +318,8 @@ public class RuleTests {
             ConnectFacebook(friend);
             Assert.True(MonoSingleton<FBManager>.Instance.IsLoggedIn);
         }
-        using (GameHost me = Phone(friend, "me")) {
+        using (GameHost me = friend.Phone("me")) {
+            me.Wait(0.5f);
             me.Facebook("100", "Me", "200", "Alexandria Montgomery");
             me.EndRound(3);
             ConnectFacebook(me);
@@ -351,7 +344,8 @@ public class RuleTests {
             ConnectFacebook(first);
             firstId = MyId();
         }
-        using (GameHost game = Phone(first, "b")) {
+        using (GameHost game = first.Phone("b")) {
+            game.Wait(0.5f);
             Assert.NotEqual(firstId, MyId());
             game.Facebook("300", "Sam");
             game.EndRound(0);
