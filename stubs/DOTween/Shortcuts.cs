@@ -21,13 +21,6 @@ namespace DG.Tweening
             return t;
         }
 
-        /// <summary>isIndependentUpdate: advance by unscaled time, ignoring Time.timeScale.</summary>
-        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween
-        {
-            if (t != null) t.unscaled = isIndependentUpdate;
-            return t;
-        }
-
         public static T OnComplete<T>(this T t, Action action) where T : Tween
         {
             if (t != null) t.onComplete = action;

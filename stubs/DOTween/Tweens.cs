@@ -82,7 +82,7 @@ namespace DG.Tweening
 
         internal Tweener(float duration) : base(duration) { }
 
-        /// <summary>Also a member, as the game calls it on a Tweener where the extensions' namespace is not imported.</summary>
+        /// <summary>isIndependentUpdate: advance by unscaled time. A member, as the game calls it where DG.Tweening is not imported.</summary>
         public Tweener SetUpdate(bool isIndependentUpdate) { unscaled = isIndependentUpdate; return this; }
 
         internal override void Apply(float e, int k, bool fire) { apply(e, k); }

@@ -15,7 +15,7 @@ namespace Facebook.Unity
     public delegate void InitDelegate();
     public delegate void HideUnityDelegate(bool isUnityShown);
     public delegate void FacebookDelegate<T>(T result) where T : IResult;
-    public enum HttpMethod { GET, POST, DELETE }
+    public enum HttpMethod { GET }
 
     public interface IResult { string Error { get; } bool Cancelled { get; } }
     public interface ILoginResult : IResult { AccessToken AccessToken { get; } }
@@ -32,9 +32,8 @@ namespace Facebook.Unity
     public class AccessToken
     {
         public string TokenString { get; private set; }
-        public string UserId { get; private set; }
         public static AccessToken CurrentAccessToken { get; internal set; }
-        internal AccessToken(string token, string userId) { TokenString = token; UserId = userId; }
+        internal AccessToken(string token) { TokenString = token; }
     }
 
     internal class FacebookProfile { public string Id { get; set; } public string Name { get; set; } }
@@ -86,7 +85,7 @@ namespace Facebook.Unity
         {
             string token = FacebookServer.Sessions().Current;
             FacebookUser user = FacebookServer.FindSession(token);
-            AccessToken.CurrentAccessToken = user == null ? null : new AccessToken(token, user.Id);
+            AccessToken.CurrentAccessToken = user == null ? null : new AccessToken(token);
             s_onHideUnity = onHideUnity;
             s_initialized = true;
             Debug.Log("FB initialized" + (user == null ? "" : ", session of " + user.Name + " restored"));
@@ -114,7 +113,7 @@ namespace Facebook.Unity
                 sessions.Tokens[token] = user;
                 sessions.Current = token;
                 FacebookServer.Save(sessions);
-                result.AccessToken = AccessToken.CurrentAccessToken = new AccessToken(token, user.Id);
+                result.AccessToken = AccessToken.CurrentAccessToken = new AccessToken(token);
             }
             if (s_onHideUnity != null) s_onHideUnity(true);
             Debug.Log("FB login: " + (result.AccessToken != null ? user.Name + " (" + user.Id + ")" : result.Cancelled ? "cancelled" : result.Error));

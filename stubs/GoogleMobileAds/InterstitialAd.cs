@@ -11,7 +11,7 @@ namespace GoogleMobileAds.Api
         public class Builder { public AdRequest Build() { return new AdRequest(); } }
     }
 
-    public class AdFailedToLoadEventArgs : EventArgs { public string Message { get; set; } }
+    public class AdFailedToLoadEventArgs : EventArgs { }
 
     public class InterstitialAd
     {
@@ -30,7 +30,7 @@ namespace GoogleMobileAds.Api
         {
             m_loaded = request != null && !string.IsNullOrEmpty(m_adUnitId);
             if (m_loaded) Debug.Log("AdMob interstitial loaded: " + m_adUnitId);
-            else if (OnAdFailedToLoad != null) OnAdFailedToLoad(this, new AdFailedToLoadEventArgs { Message = "Invalid request or ad unit id" });
+            else if (OnAdFailedToLoad != null) OnAdFailedToLoad(this, new AdFailedToLoadEventArgs());
         }
 
         public bool IsLoaded() { return m_loaded; }

@@ -21,7 +21,7 @@ namespace PlayFab.ClientModels
     public class StatisticUpdate { public string StatisticName; public int Value; }
     public class StatisticValue { public string StatisticName; public int Value; }
     public class UpdatePlayerStatisticsRequest { public List<StatisticUpdate> Statistics; }
-    public class UpdatePlayerStatisticsResult { public List<StatisticValue> Statistics; }
+    public class UpdatePlayerStatisticsResult { }
     public class GetPlayerStatisticsRequest { public List<string> StatisticNames; }
     public class GetPlayerStatisticsResult { public List<StatisticValue> Statistics; }
 

@@ -33,8 +33,6 @@ namespace PlayFab
         static string s_playFabId; // the logged-in player of this client
         static PlayFabClientAPI() { EngineHost.Resetting += () => s_playFabId = null; }
 
-        public static bool IsClientLoggedIn() { return s_playFabId != null; }
-
         // Runs a request against the stored players (me: the logged-in one) and queues its answer.
         static void Call<T>(bool needsLogin, Func<List<PlayerRecord>, PlayerRecord, T> work, Action<T> onResult, Action<PlayFabError> onError)
         {
@@ -144,15 +142,13 @@ namespace PlayFab
             Call(true, (players, me) =>
             {
                 if (request.Statistics == null || request.Statistics.Count == 0) throw new Failure(PlayFabErrorCode.InvalidParams, "Statistics is required");
-                List<StatisticValue> kept = new List<StatisticValue>();
                 foreach (StatisticUpdate update in request.Statistics)
                 {
                     string stat = Need(update.StatisticName, "StatisticName");
                     int old;
                     if (!me.Statistics.TryGetValue(stat, out old) || update.Value > old) me.Statistics[stat] = update.Value;
-                    kept.Add(new StatisticValue { StatisticName = stat, Value = me.Statistics[stat] });
                 }
-                return new UpdatePlayerStatisticsResult { Statistics = kept };
+                return new UpdatePlayerStatisticsResult();
             }, resultCallback, errorCallback);
         }
 

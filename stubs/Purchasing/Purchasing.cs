@@ -11,10 +11,10 @@ using UnityEngine.Purchasing.Security;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable }
+    public enum ProductType { NonConsumable }
+    public enum InitializationFailureReason { NoProductsAvailable }
     public enum PurchaseFailureReason { ProductUnavailable, PaymentDeclined }
-    public enum PurchaseProcessingResult { Complete, Pending }
+    public enum PurchaseProcessingResult { Complete }
 
     public class StandardPurchasingModule
     {

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine core: Object, GameObject, Component, Behaviour, MonoBehaviour, Transform, coroutines,
-// the script attributes, and the scene bookkeeping (lifecycle messages, deferred destroy) that EngineHost drives.
+// the script attributes, and the scene bookkeeping (lifecycle messages, teardown) that EngineHost drives.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -20,19 +20,13 @@ namespace UnityEngine {
         static bool IsNull(Object o) => o is null || o.m_destroyed;
         public static bool operator ==(Object a, Object b) => IsNull(a) ? IsNull(b) : !IsNull(b) && ReferenceEquals(a, b);
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => !IsNull(o);
         public override bool Equals(object o) => o is Object u ? this == u : o is null && IsNull(this);
         public override int GetHashCode() => base.GetHashCode();
         public override string ToString() => name + " (" + GetType().FullName + ")";
 
-        public static Object Instantiate(Object original) => Scene.Clone(original, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Scene.Clone(original, (position, rotation));
-        public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Scene.Clone(original, position, rotation);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
 
-        /// <summary>Destroyed at the end of the current (or next) frame, as in Unity.</summary>
-        public static void Destroy(Object obj) { if (!IsNull(obj) && !Scene.s_pending.Contains(obj)) Scene.s_pending.Add(obj); }
-        public static void DestroyImmediate(Object obj) => Scene.DestroyNow(obj);
         /// <summary>The one scene here is never unloaded, so a root object already lives on; like Unity, it warns for the others.</summary>
         public static void DontDestroyOnLoad(Object target) {
             Transform t = (target as GameObject)?.transform ?? (target as Component)?.transform;
@@ -51,7 +45,6 @@ namespace UnityEngine {
         internal readonly List<Component> m_components = new List<Component>();
         Transform m_transform;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] components) {
             m_name = name;
             m_transform = new Transform { m_gameObject = this };
@@ -119,13 +112,9 @@ namespace UnityEngine {
         public Transform transform => m_gameObject.transform;
         public string tag { get => m_gameObject.tag; set => m_gameObject.tag = value; }
         public bool CompareTag(string t) => m_gameObject.CompareTag(t);
-        public Component GetComponent(Type type) => m_gameObject.GetComponent(type);
         public T GetComponent<T>() => m_gameObject.GetComponent<T>();
-        public T[] GetComponents<T>() => m_gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => m_gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_gameObject.GetComponentsInChildren<T>(includeInactive);
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) =>
-            m_gameObject.SendMessage(methodName, value, options);
     }
 
     public class Behaviour : Component {
@@ -162,10 +151,6 @@ namespace UnityEngine {
             return co;
         }
         public void StopCoroutine(Coroutine routine) => routine?.Stop();
-        public void StopCoroutine(IEnumerator routine) {
-            foreach (Coroutine c in Scene.s_coroutines.Where(c => c.m_owner == this && c.m_routine == routine).ToList()) c.Stop();
-        }
-        public void StopAllCoroutines() => Scene.StopAll(this);
     }
 
     public class YieldInstruction { }
@@ -175,7 +160,7 @@ namespace UnityEngine {
         public WaitForSeconds(float seconds) { m_seconds = seconds; }
     }
 
-    /// <summary>A running coroutine; it may yield another coroutine, an IEnumerator, WaitForSeconds, anything with a bool isDone (WWW), or null (next frame).</summary>
+    /// <summary>A running coroutine; it may yield another coroutine, an IEnumerator, WaitForSeconds, or anything else (next frame).</summary>
     public sealed class Coroutine : YieldInstruction {
         internal readonly MonoBehaviour m_owner;
         internal readonly IEnumerator m_routine;
@@ -206,8 +191,6 @@ namespace UnityEngine {
                     return;
                 }
                 if (y is WaitForSeconds w) { double until = Time.s_time + w.m_seconds; m_ready = () => Time.s_time >= until; return; }
-                PropertyInfo isDone = y?.GetType().GetProperty("isDone", typeof(bool));
-                if (isDone != null) { if ((bool)isDone.GetValue(y)) continue; m_ready = () => (bool)isDone.GetValue(y); return; }
                 m_ready = () => true;
                 return;
             }
@@ -254,11 +237,9 @@ namespace UnityEngine {
         static float Div(float a, float b) => b == 0f ? 0f : a / b;
 
         public Transform parent { get => m_parent; set => SetParent(value, true); }
-        public int childCount => m_children.Count;
         public Transform GetChild(int index) => m_children[index];
         public IEnumerator GetEnumerator() => m_children.ToList().GetEnumerator();
 
-        public void SetParent(Transform p) => SetParent(p, true);
         /// <summary>With worldPositionStays the world position, rotation and scale are kept; otherwise the local values are.</summary>
         public void SetParent(Transform p, bool worldPositionStays) {
             if (ReferenceEquals(p, m_parent)) return;
@@ -296,7 +277,6 @@ namespace UnityEngine {
     internal static class Scene {
         internal static readonly List<GameObject> s_objects = new List<GameObject>();
         internal static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
-        internal static readonly List<Object> s_pending = new List<Object>();
         static readonly Dictionary<(Type, string), MethodInfo> s_methods = new Dictionary<(Type, string), MethodInfo>();
         static readonly HashSet<Type> s_core = new HashSet<Type> { typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour) };
 
@@ -340,17 +320,6 @@ namespace UnityEngine {
             foreach (Coroutine c in s_coroutines.Where(c => c.m_owner == b).ToList()) c.Stop();
         }
 
-        internal static void DestroyNow(Object obj) {
-            if (obj is null || obj.m_destroyed) return;
-            if (obj is GameObject go) {
-                go.transform.m_parent?.m_children.Remove(go.transform);
-                go.transform.m_parent = null;
-                DestroyTree(go);
-            }
-            else if (obj is Transform) Debug.LogError("Can't destroy Transform component of " + obj.name);
-            else if (obj is Component c) { Kill(c); c.m_gameObject.m_components.Remove(c); }
-            else obj.m_destroyed = true;
-        }
 
         static void DestroyTree(GameObject go) {
             foreach (Transform t in go.transform.m_children.ToArray()) DestroyTree(t.m_gameObject);
@@ -368,24 +337,16 @@ namespace UnityEngine {
             c.m_destroyed = true;
         }
 
-        internal static void DestroyPending() {
-            while (s_pending.Count > 0) {
-                Object o = s_pending[0];
-                s_pending.RemoveAt(0);
-                DestroyNow(o);
-            }
-        }
-
         /// <summary>Copies the hierarchy of original (a GameObject or a component's GameObject); the copy's fields point into the copy.</summary>
-        internal static Object Clone(Object original, (Vector3 pos, Quaternion rot)? at) {
+        internal static Object Clone(Object original, Vector3 pos, Quaternion rot) {
             GameObject src = original as GameObject ?? ((Component)original).gameObject;
             var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
             GameObject root = CloneTree(src, map);
             root.m_name = src.m_name + "(Clone)";
             foreach (var pair in map.ToArray())
                 if (pair.Key is Component c && c is not Transform) CopyFields(c, (Component)pair.Value, map);
-            root.transform.localPosition = at?.pos ?? src.transform.position;
-            root.transform.localRotation = at?.rot ?? src.transform.rotation;
+            root.transform.localPosition = pos;
+            root.transform.localRotation = rot;
             Sync(root);
             return map[original];
         }
@@ -441,11 +402,10 @@ namespace UnityEngine {
         /// <summary>Destroys everything at once (OnDisable, OnDestroy), including objects made during the teardown.</summary>
         internal static void Clear() {
             for (int round = 0; s_objects.Count > 0 && round < 5; round++)
-                foreach (GameObject go in s_objects.Where(g => g.transform.m_parent is null).ToList()) DestroyNow(go);
+                foreach (GameObject go in s_objects.Where(g => g.transform.m_parent is null).ToList()) if (!go.m_destroyed) DestroyTree(go);
             foreach (GameObject go in s_objects) { go.m_destroyed = true; go.m_components.ForEach(c => c.m_destroyed = true); }
             s_objects.Clear();
             s_coroutines.Clear();
-            s_pending.Clear();
         }
     }
 }

@@ -38,7 +38,7 @@ namespace UnityEngine {
             }
         }
 
-        /// <summary>One frame: clock, Start, Update, coroutines, 2D physics, pending destroys, input edges cleared.</summary>
+        /// <summary>One frame: clock, Start, Update, coroutines, 2D physics, input edges cleared.</summary>
         public static void Frame() {
             Time.Tick(FrameStep);
             List<MonoBehaviour> all = Scene.Behaviours().ToList();
@@ -49,7 +49,6 @@ namespace UnityEngine {
             foreach (Coroutine c in Scene.s_coroutines.ToArray())
                 if (c.Running && c.Ready) c.Step();
             Physics2D.Step();
-            Scene.DestroyPending();
             Input.EndFrame();
         }
 
@@ -104,7 +103,7 @@ namespace UnityEngine {
         internal static void Reset() { s_time = s_unscaledTime = 0; s_delta = 0; s_scale = 1f; s_frames = 0; }
     }
 
-    public enum KeyCode { None = 0, Escape = 27 }
+    public enum KeyCode { Escape = 27 }
 
     /// <summary>One pointer (mouse button 0 / a finger) and key presses, set by EngineHost; down/up edges last one frame.</summary>
     public static class Input {
@@ -147,10 +146,8 @@ namespace UnityEngine {
         static void Set(string key, char kind, string value) { Prefs[key] = kind + ":" + value; Save(); }
 
         public static int GetInt(string key, int defaultValue = 0) => Get(key, 'i') is string s ? int.Parse(s, CultureInfo.InvariantCulture) : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => Get(key, 'f') is string s ? float.Parse(s, CultureInfo.InvariantCulture) : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Get(key, 's') ?? defaultValue;
         public static void SetInt(string key, int value) => Set(key, 'i', value.ToString(CultureInfo.InvariantCulture));
-        public static void SetFloat(string key, float value) => Set(key, 'f', value.ToString("R", CultureInfo.InvariantCulture));
         public static void SetString(string key, string value) => Set(key, 's', value ?? "");
         public static bool HasKey(string key) => Prefs.ContainsKey(key);
         public static void DeleteKey(string key) { if (Prefs.Remove(key)) Save(); }

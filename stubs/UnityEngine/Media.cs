@@ -23,7 +23,6 @@ namespace UnityEngine
         bool m_playing;
         public Color startColor = Color.white;
         public float time { get; private set; }
-        public bool isPlaying => m_playing;
 
         public void Play(bool withChildren = true)
         {
@@ -52,17 +51,11 @@ namespace UnityEngine
     public sealed class AudioClip : Object
     {
         public float length { get; private set; }
-        public int samples { get; private set; }
-        public int channels { get; private set; }
-        public int frequency { get; private set; }
-
-        AudioClip() { }
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
             if (frequency <= 0 || channels <= 0 || lengthSamples < 0) throw new ArgumentException("Invalid clip format");
-            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency,
-                                   length = (float)lengthSamples / frequency };
+            return new AudioClip { name = name, length = (float)lengthSamples / frequency };
         }
     }
 
@@ -138,22 +131,12 @@ namespace UnityEngine
         }
     }
 
-    // Loads at once: a local file URL is checked on disk, anything else is taken as fetched.
+    // Nothing is fetched: a coroutine yielding it resumes the next frame, and the clip it gives is a placeholder.
     public class WWW
     {
         public string url { get; }
-        public string error { get; }
-        public bool isDone => true;
 
-        public WWW(string url)
-        {
-            this.url = url;
-            if (url != null && url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
-            {
-                string path = Uri.UnescapeDataString(url.Substring(7)), bare = path.TrimStart('/');
-                if (!File.Exists(bare) && !File.Exists("/" + bare)) error = "Couldn't open file " + path;
-            }
-        }
+        public WWW(string url) { this.url = url; }
 
         // The placeholder clip is named after the file; no sound data exists.
         public AudioClip GetAudioClip(bool threeD = false)

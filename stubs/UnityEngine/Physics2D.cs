@@ -110,10 +110,7 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         public Collider2D collider;
-        public Vector2 point;
         public float distance;
-        public Transform transform => collider != null ? collider.transform : null;
-        public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
 
     public static class Physics2D
@@ -146,7 +143,7 @@ namespace UnityEngine
             foreach (Collider2D c in LiveColliders())
             {
                 float t = dir == Vector2.zero ? (c.Contains(origin) ? 0 : -1) : c.Ray(origin, dir);
-                if (t >= 0) hits.Add(new RaycastHit2D { collider = c, point = origin + dir * t, distance = t });
+                if (t >= 0) hits.Add(new RaycastHit2D { collider = c, distance = t });
             }
             hits.Sort((a, b) => a.distance.CompareTo(b.distance));
             return hits.ToArray();

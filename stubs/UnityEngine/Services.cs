@@ -8,7 +8,7 @@ using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine.Analytics
 {
-    public enum AnalyticsResult { Ok, NotInitialized, AnalyticsDisabled, TooManyItems, SizeLimitReached, TooManyRequests, InvalidData, UnsupportedPlatform }
+    public enum AnalyticsResult { Ok, InvalidData }
 
     public static class Analytics
     {
@@ -39,7 +39,6 @@ namespace UnityEngine.SocialPlatforms
     public interface ISocialPlatform
     {
         ILocalUser localUser { get; }
-        void Authenticate(ILocalUser user, Action<bool> callback);
         void ReportProgress(string achievementID, double progress, Action<bool> callback);
         void ReportScore(long score, string board, Action<bool> callback);
         void ShowAchievementsUI();

@@ -29,13 +29,12 @@ public class tk2dTextMesh : MonoBehaviour
 	public Color color = Color.white;
 }
 
-// Plays the clip named DefaultClipName; no frames are shown, only which clip plays and whether it does.
+// Plays the clip named DefaultClipName; no frames are shown, only whether it plays.
 public class tk2dSpriteAnimator : MonoBehaviour
 {
 	public string DefaultClipName = "";
-	public string CurrentClipName { get; private set; }
 	public bool Playing { get; private set; }
-	public void Play() { CurrentClipName = DefaultClipName; Playing = true; }
+	public void Play() { Playing = true; }
 	public void StopAndResetFrame() { Playing = false; }
 }
 
