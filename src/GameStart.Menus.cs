@@ -28,10 +28,7 @@ public static partial class GameStart {
 	}
 
 	static void BuildMenus(Transform root) {
-		Transform prefabs = null;
-		foreach (Transform c in root) if (c.name == "Prefabs") prefabs = c;
-		if (prefabs == null) prefabs = Obj("Prefabs", root).transform;
-		prefabs.gameObject.SetActive(false);
+		Transform prefabs = s_prefabs;
 
 		MenuManager mm = Add<MenuManager>("MenuManager", root);
 		Transform ui = mm.transform;

@@ -8,7 +8,7 @@ using UnityEngine;
 /// </summary>
 public static partial class GameStart {
 	static GameManager s_gameManager;
-	static Player s_player;
+	static Transform s_prefabs;
 	static readonly List<Transform> s_topLevel = new List<Transform>();
 
 	const float RADIUS = 275f;
@@ -140,7 +140,7 @@ public static partial class GameStart {
 	}
 
 	static void BuildWorld(Transform root) {
-		Transform prefabs = Obj("Prefabs", root).transform;
+		Transform prefabs = s_prefabs = Obj("Prefabs", root).transform;
 		prefabs.gameObject.SetActive(false);
 
 		// Rank r needs 5r exp; medals at the odd ranks 3..33, power-ups at the even ranks 2..20.
@@ -235,7 +235,7 @@ public static partial class GameStart {
 		Circle(bomb.m_shockwave, 0f);
 
 		// The player: the root turns, the ship sits on the ring below the centre at zero turn.
-		Player player = s_player = Skin(Add<Player>("Player", world), "player_ring", "PlayerRing");
+		Player player = Skin(Add<Player>("Player", world), "player_ring", "PlayerRing");
 		Circle(player, 30f, -RADIUS);
 		Transform pt = player.transform;
 		player.m_centerPoint = Obj("Ship", pt, 0f, -RADIUS).transform;
