@@ -82,7 +82,7 @@ static class Program {
 
     static void Screen() {
         foreach (tk2dTextMesh t in Object.FindObjectsOfType<tk2dTextMesh>())
-            if (t.color.a > 0f && (t.GetComponent<Renderer>() == null || t.GetComponent<Renderer>().enabled)) Console.WriteLine("label  " + t.name + ": " + t.text);
+            if (t.color.a > 0f && t.GetComponent<Renderer>().enabled) Console.WriteLine("label  " + t.name + ": " + t.text);
         foreach (UnityEngine.UI.Text t in Object.FindObjectsOfType<UnityEngine.UI.Text>()) Console.WriteLine("label  " + t.name + ": " + t.text);
         Console.WriteLine("buttons: " + string.Join(" ", Object.FindObjectsOfType<tk2dUIItem>().Where(i => i.IsTouchable).Select(i => i.name)));
         GameObject ship = GameObject.FindGameObjectWithTag("Player");

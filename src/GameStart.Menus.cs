@@ -32,7 +32,7 @@ public static partial class GameStart {
 
 		MenuManager mm = Add<MenuManager>("MenuManager", root);
 		Transform ui = mm.transform;
-		mm.m_uiCamera = (root.GetComponentInChildren<Camera>(true) ?? (Component)mm).gameObject.AddComponent<tk2dUICamera>();
+		mm.m_uiCamera = root.GetComponentInChildren<Camera>(true).gameObject.AddComponent<tk2dUICamera>();
 		mm.m_overlay = Hidden(Spr("Overlay", ui));
 		mm.m_overlay.color = new Color(0f, 0f, 0f, 0f);
 		mm.m_inputCollider = Add<BoxCollider2D>("InputCollider", ui);
@@ -113,7 +113,7 @@ public static partial class GameStart {
 		up.m_unlockLabel = Label("UnlockLabel", t, 0f, -60f);
 		up.m_powerIcon = Spr("PowerUpIcon", t, 0f, -200f);
 		up.m_badge = Spr("Medal", t, 0f, -200f).gameObject.AddComponent<RankBadge>();
-		up.m_unlockParticle = Add<ParticleSystem>("UnlockParticle", t, 0f, -200f).gameObject.AddComponent<ParticleUnscaledTimer>();
+		up.m_unlockParticle = Particles("UnlockParticle", t, 0f, -200f);
 		up.m_unlockParticle.m_autoSimulate = false;
 
 		// Pause menu
@@ -162,8 +162,9 @@ public static partial class GameStart {
 		set.m_powerSubMenu = Page("PowerUpsPage", t).gameObject;
 		set.m_powerRoot = Obj("Icons", set.m_powerSubMenu.transform, -160f, 300f).transform;
 		set.m_powerIconOffset = new Vector2(160f, -160f);
-		PowerIcon icon = Button("PowerIcon", prefabs, 0f, 0f, set, null, 120f, 120f).gameObject.AddComponent<PowerIcon>();
-		icon.GetComponent<tk2dUIItem>().sendMessageTarget = null; // SettingMenu listens to the item's events itself
+		GameObject iconObj = Add<tk2dUIItem>("PowerIcon", prefabs).gameObject; // no message target: SettingMenu listens to the item's events
+		iconObj.AddComponent<BoxCollider2D>().size = new Vector2(120f, 120f);
+		PowerIcon icon = iconObj.AddComponent<PowerIcon>();
 		icon.m_sprite = icon.gameObject.AddComponent<tk2dSprite>();
 		icon.m_levelLabel = Label("Tier", icon.transform, 0f, -75f);
 		set.m_iconPrefab = icon.gameObject;

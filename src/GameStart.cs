@@ -113,8 +113,8 @@ public static partial class GameStart {
 		return e.gameObject;
 	}
 
-	static ParticleUnscaledTimer Particles(string name, Transform parent) {
-		return Add<ParticleSystem>(name, parent).gameObject.AddComponent<ParticleUnscaledTimer>();
+	static ParticleUnscaledTimer Particles(string name, Transform parent, float x = 0f, float y = 0f) {
+		return Add<ParticleSystem>(name, parent, x, y).gameObject.AddComponent<ParticleUnscaledTimer>();
 	}
 
 	static List<E> Clips<E>(out List<AudioClip> clips, out List<string> paths, string folder, float seconds) {

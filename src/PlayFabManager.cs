@@ -54,11 +54,7 @@ public class PlayFabManager : MonoSingleton<PlayFabManager>
 
     // score: sent as the top score statistic. markPending: also marks it pending in PlayerData, so a
     // resend survives a failed answer (the pending mark is cleared by whoever hears the success).
-    public void UpdateTopScore(int score)
-    {
-        UpdateTopScore(score, false);
-    }
-    public void UpdateTopScore(int score, bool markPending)
+    public void UpdateTopScore(int score, bool markPending = false)
     {
         // A cheater's score is never sent.
         if (MonoSingleton<PlayerData>.Instance.GetIsCheater())

@@ -5,24 +5,21 @@ using UnityEngine;
 /// a reflectable bullet that touches it is sent back the way it came.
 /// </summary>
 public class Shield : MonoBehaviour {
-	private bool m_isActivated;
-
 	public void InitShield(Enemy enemy)
 	{
 		transform.position = enemy.transform.position;
-		m_isActivated = true;
 		gameObject.SetActive(true);
 	}
 
 	public void Disable()
 	{
-		m_isActivated = false;
 		gameObject.SetActive(false);
 	}
 
+	// Trigger messages reach only an active shield, i.e. one that is up.
 	private void OnTriggerEnter2D(Collider2D coll)
 	{
-		if (!IsActivated || !coll.gameObject.CompareTag("Bullet")) return;
+		if (!coll.gameObject.CompareTag("Bullet")) return;
 		BulletBase bullet = coll.gameObject.GetComponent<BulletBase>();
 		if (bullet == null || !bullet.IsReflectable) return;
 		// Only a bullet heading in is turned; one already on its way out passes.
@@ -35,10 +32,10 @@ public class Shield : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// False once the shield drops or Enemy.DeactivateShield switches the object off.
+	/// Up from InitShield until it drops or Enemy.DeactivateShield switches the object off.
 	/// </summary>
 	public bool IsActivated
 	{
-		get { return m_isActivated && gameObject.activeSelf; }
+		get { return gameObject.activeSelf; }
 	}
 }

@@ -17,8 +17,6 @@ public class OnlineJobTests {
     static string Text(string name) { return Object.FindObjectsOfType<UnityEngine.UI.Text>().First(t => t.name == name).text; }
     static void Type(string text) { Object.FindObjectOfType<UnityEngine.UI.InputField>().text = text; }
     static void Back() { EngineHost.PressKey(KeyCode.Escape); EngineHost.Frame(); }
-    static void Touch(Vector3 world) { EngineHost.Touch(Camera.main.WorldToScreenPoint(world)); EngineHost.Frame(); }
-    static Vector3 Ship() { return GameObject.FindGameObjectWithTag("Player").transform.position; }
     static LeaderboardContentUI[] Rows() { return Object.FindObjectsOfType<LeaderboardContentUI>(); }
     static string Prefs(GameHost g) { return Path.Combine(g.DataPath, "prefs.json"); }
 
@@ -29,10 +27,10 @@ public class OnlineJobTests {
     // `aim` meteors are shot, then hold still until one passes the wall (1 HP): returns at the revive menu.
     static int Play(GameHost g, int aim) {
         g.Tap("PlayButton");
-        Touch(Ship());
+        g.TouchShip();
         for (int n = 0; !GameHost.Touchable("CancelButton") && n < 3000; n++) {
             Enemy e = Object.FindObjectsOfType<Enemy>().OrderByDescending(m => m.transform.position.magnitude).FirstOrDefault();
-            if (e != null && Singleton<GameSession>.Instance.GetScore() < aim) Touch(e.transform.position.normalized * 275f);
+            if (e != null && Singleton<GameSession>.Instance.GetScore() < aim) g.Touch(e.transform.position.normalized * 275f);
             else EngineHost.Frame();
         }
         EngineHost.Release();
@@ -62,7 +60,6 @@ public class OnlineJobTests {
         return info;
     }
 
-    // Another phone on the same PlayFab title: its own data folder with the title's players copied over.
     [Fact]
     public void Job09_RemoveAds_StorePrice_DeclinedThenPaid_X2ExpNoAds() {
         using (GameHost g = new GameHost(beforeBoot: () => StandardPurchasingModule.Instance().Price = "$2.49")) {
@@ -245,7 +242,7 @@ public class OnlineJobTests {
             g.Wait(0.5f);
 
             g.Tap("PlayButton");
-            Touch(Ship());
+            g.TouchShip();
             Back(); // in game: ignored
             Assert.Equal(MENU_STATE.GAMEPLAY, Menu);
             EngineHost.Release();

@@ -18,7 +18,7 @@ public class RuleTests {
     static PlayFabManager Online { get { return MonoSingleton<PlayFabManager>.Instance; } }
     static string MyId() { return Online.GetLeaderboardList(LEADERBOARD_TYPE.AROUND).Single(Online.IsPlayerStat).PlayFabId; }
 
-    // Another phone on the same PlayFab title: own data folder, the title's players copied over.
+    // The friends tab's Facebook connect, with a second for the answers.
     static void ConnectFacebook(GameHost game) {
         game.Tap("FriendsTab");
         Assert.True(game.Tap("FBConnectButton"));

@@ -160,12 +160,11 @@ namespace DG.Tweening
     {
         static readonly List<Tween> s_live = new List<Tween>();
         static TweenDriver s_driver;
-        static bool s_hooked;
+        static TweenDriver() { EngineHost.Resetting += Drop; }
 
         internal static void Add(Tween t)
         {
             if (s_driver == null) {
-                if (!s_hooked) { s_hooked = true; EngineHost.Resetting += Drop; }
                 GameObject go = new GameObject("[DOTween]");
                 UnityEngine.Object.DontDestroyOnLoad(go);
                 s_driver = go.AddComponent<TweenDriver>();
@@ -182,8 +181,6 @@ namespace DG.Tweening
             foreach (Tween t in s_live.ToArray()) t.KillNow();
             s_live.Clear();
         }
-
-        void OnDestroy() { if (s_driver == this) Drop(); }
 
         void Update()
         {

@@ -273,7 +273,7 @@ namespace UnityEngine {
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class SerializeField : Attribute { }
 
-    /// <summary>The scene: every live GameObject, running coroutines, pending destroys, and the message dispatch.</summary>
+    /// <summary>The scene: every live GameObject, running coroutines, and the message dispatch.</summary>
     internal static class Scene {
         internal static readonly List<GameObject> s_objects = new List<GameObject>();
         internal static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
@@ -319,7 +319,6 @@ namespace UnityEngine {
         internal static void StopAll(MonoBehaviour b) {
             foreach (Coroutine c in s_coroutines.Where(c => c.m_owner == b).ToList()) c.Stop();
         }
-
 
         static void DestroyTree(GameObject go) {
             foreach (Transform t in go.transform.m_children.ToArray()) DestroyTree(t.m_gameObject);

@@ -64,7 +64,6 @@ public class tk2dUIToggleButtonGroup : MonoBehaviour
 		}
 	}
 
-	void Awake() { Hook(); }
 	void OnEnable() { Hook(); }
 
 	// Listens to the click of each button's item once, dropping the items of an earlier button list.
