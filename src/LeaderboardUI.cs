@@ -374,6 +374,7 @@ public class LeaderboardUI : UIBase
 		else if( errorCode == PlayFab.PlayFabErrorCode.AccountAlreadyLinked )
 		{
 			MonoSingleton<MenuManager>.Instance.ShowPopupMenu( POPUP_MENU_TYPE.MESSAGE, "Account already linked" );
+			UpdateFBConnectButton();
 		}
 		else if( errorCode == PlayFab.PlayFabErrorCode.LinkedAccountAlreadyClaimed ) // The Facebook account is tied to another account of this Title.
 		{

@@ -361,6 +361,8 @@ public class RuleTests {
             Assert.Equal(POPUP_MENU_TYPE.MESSAGE, popup.PopupMenuType);
             Assert.Equal("Account already linked", popup.m_descLabel.text);
             Assert.True(fb.IsLoggedIn);
+            Assert.True(game.Tap("NoButton"));
+            Assert.False(GameHost.Touchable("FBConnectButton")); // Facebook is logged in: no connect offered
 
             Online.LinkWithFacebook("EAA-never-issued"); // FacebookAPIError: Facebook dropped, friends cleared
             game.Wait(0.5f);
