@@ -87,7 +87,7 @@ static class Program {
         Console.WriteLine("buttons: " + string.Join(" ", Object.FindObjectsOfType<tk2dUIItem>().Where(i => i.IsTouchable).Select(i => i.name)));
         GameObject ship = GameObject.FindGameObjectWithTag("Player");
         if (ship != null) Console.WriteLine("ship   " + P(ship.transform.position));
-        foreach (Enemy e in Object.FindObjectsOfType<Enemy>()) Console.WriteLine("meteor " + e.GetType().Name + " " + P(e.transform.position) + (e.HasShield() ? " shielded" : ""));
+        foreach (Enemy e in Object.FindObjectsOfType<Enemy>()) Console.WriteLine("meteor " + e.GetType().Name + " " + P(e.transform.position) + (e.GetComponentInChildren<Shield>() is Shield s && s.GetComponent<Collider2D>().enabled ? " shielded" : ""));
         foreach (PowerUp p in Object.FindObjectsOfType<PowerUp>()) Console.WriteLine("power-up " + p.PowerUpType + " " + P(p.transform.position));
     }
 

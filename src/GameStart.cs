@@ -241,8 +241,8 @@ public static partial class GameStart {
 		player.m_centerPoint = Obj("Ship", pt, 0f, -RADIUS).transform;
 		player.m_centerPoint.tag = "Player";
 		Circle(player.m_centerPoint, 60f);
-		WeaponBasic basic = player.m_basicWeapon = Gun<WeaponBasic>("BasicWeapon", pt, basicShot, 0.25f);
-		basic.m_speed = 500f;
+		WeaponBasic basic = player.m_basicWeapon = Gun<WeaponBasic>("BasicWeapon", pt, basicShot, 0.2f);
+		basic.m_speed = 360f;
 		player.m_highlightArea = Art("ship_highlight", basic.transform, 0f, 60f);
 		player.m_shipTrail = Add<ParticleSystem>("ShipTrail", basic.transform, 0f, -20f);
 		player.m_machineWeapon = Gun<WeaponBasic>("MachineGun", pt, basicShot, 0.1f);
@@ -266,8 +266,8 @@ public static partial class GameStart {
 		for (int i = 0; i < 3; i++) {
 			player.m_diedParticles[i] = Add<ParticleSystem>("DiedParticle", pt);
 			if (i == 0) continue;
-			WeaponBasic mirror = Gun<WeaponBasic>("MirrorWeapon", pt, basicShot, 0.25f, (i == 1 ? 1f : -1f) * RADIUS * 0.866f, RADIUS * 0.5f);
-			mirror.m_speed = 500f;
+			WeaponBasic mirror = Gun<WeaponBasic>("MirrorWeapon", pt, basicShot, 0.2f, (i == 1 ? 1f : -1f) * RADIUS * 0.866f, RADIUS * 0.5f);
+			mirror.m_speed = 360f;
 			player.m_otherWeaponList.Add(mirror);
 		}
 

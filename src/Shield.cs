@@ -9,14 +9,23 @@ public class Shield : MonoBehaviour {
 	{
 		transform.position = enemy.transform.position;
 		gameObject.SetActive(true);
+		SetUp(true);
 	}
 
+	// A dropped shield no longer shows or turns shots back, but its meteor keeps its place in the
+	// spawner's shield count until it is removed.
 	public void Disable()
 	{
-		gameObject.SetActive(false);
+		SetUp(false);
 	}
 
-	// Trigger messages reach only an active shield, i.e. one that is up.
+	void SetUp(bool up)
+	{
+		GetComponent<Renderer>().enabled = up;
+		GetComponent<Collider2D>().enabled = up;
+	}
+
+	// Trigger messages reach only an enabled collider, i.e. a shield that is up.
 	private void OnTriggerEnter2D(Collider2D coll)
 	{
 		if (!coll.gameObject.CompareTag("Bullet")) return;
@@ -32,7 +41,8 @@ public class Shield : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Up from InitShield until it drops or Enemy.DeactivateShield switches the object off.
+	/// Given from InitShield until Enemy.Deactivate or DeactivateShield switches the object off; a
+	/// dropped shield still counts.
 	/// </summary>
 	public bool IsActivated
 	{

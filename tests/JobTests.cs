@@ -104,18 +104,27 @@ public class JobTests {
     [Fact]
     public void Job04_MeteorKindsSplitterClonesAndShieldReflects() {
         using (GameHost game = Play()) {
-            bool sin = false, spiral = false, split = false, clones = false, reflected = false, shieldFar = false;
+            bool sin = false, spiral = false, split = false, clones = false, reflected = false, shieldFar = false, overCap = false;
+            LevelManager levels = Object.FindObjectOfType<LevelManager>();
+            var given = new System.Collections.Generic.HashSet<Enemy>();
+            int raised = 0, maxCap = levels.m_levelList.Max(l => l.m_enemyDataList.Max(d => d.m_maxShieldCount));
             Steer(game, () => {
                 Enemy[] all = Object.FindObjectsOfType<Enemy>();
                 sin |= all.OfType<EnemySin>().Any();
                 spiral |= all.OfType<EnemySpiral>().Any();
                 split |= all.OfType<EnemySplit>().Any();
                 clones |= all.Count(e => e.IsClone) >= 2;
-                shieldFar |= all.Any(e => e.HasShield() && e.transform.position.magnitude > 180f);
+                shieldFar |= all.Any(e => e.GetComponentInChildren<Shield>() is Shield s && s.GetComponent<Collider2D>().enabled && e.transform.position.magnitude > 180f);
                 reflected |= Object.FindObjectsOfType<BulletBasic>().Any(b => Vector2.Dot(b.Velocity, b.transform.position) > 0f);
-                return sin && spiral && split && clones && reflected;
-            }, 50f);
+                // a meteor given a shield holds a slot of the level's cap until it goes, also after its shield dropped
+                overCap |= all.Count(e => e.HasShield()) > levels.GetLevelData().m_enemyDataList.Max(d => d.m_maxShieldCount);
+                raised += all.Count(e => e.HasShield() && given.Add(e));
+                given.RemoveWhere(e => !e.HasShield());
+                return sin && spiral && split && clones && reflected && raised > maxCap;
+            }, 60f);
             Assert.False(shieldFar, "shield drops at its distance");
+            Assert.False(overCap, "shield cap");
+            Assert.True(raised > maxCap, "dropped shields' slots come back when their meteors go: " + raised);
             Assert.True(sin && spiral && split, "meteor kinds");
             Assert.True(clones, "splitter clones");
             Assert.True(reflected, "shield reflects");

@@ -206,6 +206,18 @@ public class RuleTests {
         }
     }
 
+    [Fact]
+    public void MirrorImage_LeavesTheBasicWeaponAsTheStartMadeIt() {
+        using (new GameHost()) {
+            Player player = Object.FindObjectOfType<Player>();
+            WeaponBasic basic = player.m_basicWeapon;
+            (float, float) before = (basic.m_speed, basic.m_spawnDelay);
+            player.SetWeapon(WEAPON_TYPE.MIRROR_IMAGE);
+            player.SetWeapon(WEAPON_TYPE.BASIC_WEAPON);
+            Assert.Equal(before, (basic.m_speed, basic.m_spawnDelay));
+        }
+    }
+
     // ---- Meteors
 
     [Fact]
@@ -216,10 +228,18 @@ public class RuleTests {
             spawner.Spawn();
             Assert.Equal(6, spawner.EnemyList.Count);
             Assert.Equal(2, spawner.EnemyList.Count(e => e.HasShield()));
-            spawner.EnemyList.First(e => e.HasShield()).Deactivate();
+            Enemy dropped = spawner.EnemyList.First(e => e.HasShield());
+            dropped.transform.localPosition = new Vector3(0f, 200f, 0f); // past its shield distance: the shield drops
+            EngineHost.Frame();
+            Shield shield = dropped.GetComponentInChildren<Shield>(true);
+            Assert.False(shield.GetComponent<Collider2D>().enabled || shield.GetComponent<Renderer>().enabled); // no longer turns shots back or shows
+            spawner.Spawn(); // its slot is still held
+            Assert.Equal(2, spawner.EnemyList.Count(e => e.HasShield()));
+            Assert.DoesNotContain(spawner.EnemyList.Skip(6), e => e.HasShield());
+            dropped.Deactivate();
             spawner.Spawn();
             Assert.Equal(2, spawner.EnemyList.Count(e => e.HasShield()));
-            Assert.Contains(spawner.EnemyList.Skip(5), e => e.HasShield());
+            Assert.Contains(spawner.EnemyList.Skip(8), e => e.HasShield());
             spawner.Reset();
             spawner.Spawn();
             Assert.Equal(2, spawner.EnemyList.Count(e => e.HasShield()));
