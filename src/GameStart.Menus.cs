@@ -27,6 +27,12 @@ public static partial class GameStart {
 		return Hidden(Obj(name, parent).transform);
 	}
 
+	// A screen in front of the menus whose dimming takes the touches that would reach the menus below.
+	static void Cover(Component screen, Component dim) {
+		screen.transform.localPosition = new Vector3(0f, 0f, -1f);
+		dim.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(720f, 1280f);
+	}
+
 	static void BuildMenus(Transform root) {
 		Transform prefabs = s_prefabs;
 
@@ -105,6 +111,7 @@ public static partial class GameStart {
 		RankUpMenu up = end.m_rankUpMenu = Hidden(Add<RankUpMenu>("RankUpMenu", ui));
 		t = up.transform;
 		up.m_overlay = Spr("Overlay", t);
+		Cover(up, up.m_overlay);
 		up.m_overlay.color = new Color(0f, 0f, 0f, 0.8f);
 		up.m_rankTitle = Label("RankTitle", t, 0f, 260f, "LEVEL UP");
 		Transform ranks = Obj("Ranks", t, 0f, 120f).transform;
@@ -180,6 +187,7 @@ public static partial class GameStart {
 		PopupMenu pop = mm.m_popupMenu = Hidden(Add<PopupMenu>("PopupMenu", ui));
 		t = pop.transform;
 		pop.gameObject.AddComponent<tk2dSprite>().color = new Color(0f, 0f, 0f, 0.6f);
+		Cover(pop, pop);
 		page = Page("StandardPopup", t);
 		pop.m_standardPopup = page.gameObject;
 		pop.m_frame = Spr("Frame", page);

@@ -80,6 +80,7 @@ public class OnlineJobTests {
             Assert.True(Data.GetIsRemoveAds());
             Assert.False(GameHost.Touchable("RemoveAdsButton"));
             g.Tap("NoButton");
+            g.Wait(0.5f); // the popup takes the touches until it has gone
             g.Tap("QuitButton");
             g.Wait(1f);
 
@@ -178,6 +179,7 @@ public class OnlineJobTests {
             Assert.Equal("MACHINE GUN", g.Label("PowerTitleLabel"));
             Assert.EndsWith(" seconds", g.Label("PowerDurationLabel"));
             g.Tap("CloseButton");
+            g.Wait(0.5f);
             g.Tap("BackButton");
 
             g.Tap("ChangeNameButton");

@@ -440,6 +440,21 @@ public class RuleTests {
     }
 
     [Fact]
+    public void PopupAndRankUpScreen_TakeTheTouchesOfTheMenusBelow_PopupButtonsTaken() {
+        using (GameHost game = new GameHost()) {
+            game.Wait(1f);
+            EngineHost.PressKey(KeyCode.Escape); // the quit popup over the main menu
+            EngineHost.Frame();
+            Assert.False(game.Tap("PlayButton"));
+            Assert.True(game.Tap("NoButton"));
+            game.Wait(0.5f);
+            game.EndRound(10); // a rank-up: its screen over the end menu
+            Assert.True(Menus.m_endMenu.m_rankUpMenu.gameObject.activeSelf);
+            Assert.False(GameHost.Touchable("RestartButton"));
+        }
+    }
+
+    [Fact]
     public void Achievements_OwnIdForEachPowerTierAndMedal() {
         using (new GameHost()) {
             Dictionary<string, double> done = PlayGamesPlatform.Instance.Achievements;

@@ -225,6 +225,7 @@ namespace UnityEngine {
             set => m_rot = m_parent is null ? value : Quaternion.Inverse(m_parent.rotation) * value;
         }
         public Vector3 lossyScale => m_parent is null ? m_scale : Vector3.Scale(m_parent.lossyScale, m_scale);
+        public Transform root => m_parent is null ? this : m_parent.root;
 
         public Vector3 TransformPoint(Vector3 p) {
             Vector3 q = m_pos + m_rot * Vector3.Scale(m_scale, p);

@@ -1,7 +1,8 @@
 // Stand-in for 2D Toolkit's UI: buttons (tk2dUIItem), toggle buttons and their group, scroll area, mask and
 // UI camera. No touch is read from the screen: the host taps an item with Tap(), which reaches it only when
-// it could be touched (active in the hierarchy, its own Collider2D, if any, enabled) and raises down, up
-// and click in that order, each as its event with the item and as a message to sendMessageTarget.
+// it could be touched (active in the hierarchy, its own Collider2D, if any, enabled, and no other live UI
+// collider nearer the camera over its position) and raises down, up and click in that order, each as its
+// event with the item and as a message to sendMessageTarget.
 using System;
 using UnityEngine;
 
@@ -13,7 +14,16 @@ public class tk2dUIItem : MonoBehaviour
 
 	public bool IsTouchable
 	{
-		get { Collider2D col = GetComponent<Collider2D>(); return gameObject.activeInHierarchy && (col == null || col.enabled); }
+		get { Collider2D col = GetComponent<Collider2D>(); return gameObject.activeInHierarchy && (col == null || col.enabled) && !IsCovered(); }
+	}
+
+	// The UI camera sees only the UI (the colliders under this item's root); a lower z is nearer to it.
+	bool IsCovered()
+	{
+		Vector3 p = transform.position;
+		foreach (RaycastHit2D hit in Physics2D.RaycastAll(p, Vector2.zero))
+			if (hit.collider.transform.root == transform.root && hit.collider.transform.position.z < p.z) return true;
+		return false;
 	}
 
 	public bool Tap()
