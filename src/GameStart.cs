@@ -231,7 +231,7 @@ public static partial class GameStart {
 		chaser.m_tracker = Art<tk2dTiledSprite>("eft_tracker", chaser.transform);
 		BulletShockwave bomb = Shot<BulletShockwave>(prefabs);
 		bomb.m_shockwave = Art("eft_shockwave", bomb.transform).gameObject.AddComponent<Shockwave>();
-		bomb.m_shockwave.gameObject.AddComponent<tk2dSpriteAnimator>().DefaultClipName = "shockwave";
+		bomb.m_shockwave.gameObject.AddComponent<tk2dSpriteAnimator>();
 		Circle(bomb.m_shockwave, 0f);
 
 		// The player: the root turns, the ship sits on the ring below the centre at zero turn.

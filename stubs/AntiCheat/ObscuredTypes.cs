@@ -35,7 +35,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 		public static implicit operator ObscuredInt(int value) { return new ObscuredInt(value); }
 		public static implicit operator int(ObscuredInt o) { return o.Value; }
 		public static ObscuredInt operator ++(ObscuredInt o) { return o.Value + 1; }
-		public override string ToString() { return Value.ToString(); }
 	}
 
 	public sealed class ObscuredString
@@ -65,7 +64,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 
 		public static implicit operator ObscuredString(string value) { return value == null ? null : new ObscuredString(value); }
 		public static implicit operator string(ObscuredString o) { return o == null ? null : o.Value; }
-		public override string ToString() { return Value; }
 	}
 
 	public static class ObscuredPrefs

@@ -74,8 +74,7 @@ namespace Facebook.Unity
     public static class FB
     {
         static bool s_initialized;
-        static HideUnityDelegate s_onHideUnity;
-        static FB() { EngineHost.Resetting += () => { s_initialized = false; s_onHideUnity = null; AccessToken.CurrentAccessToken = null; }; }
+        static FB() { EngineHost.Resetting += () => { s_initialized = false; AccessToken.CurrentAccessToken = null; }; }
 
         public static bool IsInitialized { get { return s_initialized; } }
         public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
@@ -86,7 +85,6 @@ namespace Facebook.Unity
             string token = FacebookServer.Sessions().Current;
             FacebookUser user = FacebookServer.FindSession(token);
             AccessToken.CurrentAccessToken = user == null ? null : new AccessToken(token);
-            s_onHideUnity = onHideUnity;
             s_initialized = true;
             Debug.Log("FB initialized" + (user == null ? "" : ", session of " + user.Name + " restored"));
             if (onInitComplete != null) onInitComplete();
@@ -102,7 +100,6 @@ namespace Facebook.Unity
         {
             Result result = new Result();
             FacebookUser user = FacebookServer.Read<FacebookUser>("facebook.json");
-            if (s_onHideUnity != null) s_onHideUnity(false);
             if (!s_initialized) result.Error = "FB.Init must be called first";
             else if (user == null || string.IsNullOrEmpty(user.Id)) result.Cancelled = true;
             else
@@ -115,7 +112,6 @@ namespace Facebook.Unity
                 FacebookServer.Save(sessions);
                 result.AccessToken = AccessToken.CurrentAccessToken = new AccessToken(token);
             }
-            if (s_onHideUnity != null) s_onHideUnity(true);
             Debug.Log("FB login: " + (result.AccessToken != null ? user.Name + " (" + user.Id + ")" : result.Cancelled ? "cancelled" : result.Error));
             if (callback != null) callback(result);
         }

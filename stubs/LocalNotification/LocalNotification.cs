@@ -1,5 +1,5 @@
 // Stand-in for the LocalNotification plug-in: notifications are recorded as scheduled (Scheduled: id -> delay,
-// time due, message) and logged; CancelNotification removes and logs. Nothing is shown.
+// message) and logged; CancelNotification removes and logs. Nothing is shown.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -8,7 +8,7 @@ public static class LocalNotification
 {
     public class Notification
     {
-        public TimeSpan Delay; public DateTime Due; public string Message;
+        public TimeSpan Delay; public string Message;
     }
 
     static readonly Dictionary<int, Notification> s_scheduled = new Dictionary<int, Notification>();
@@ -18,8 +18,8 @@ public static class LocalNotification
 
     public static void SendNotification(int id, TimeSpan delay, string title, string message)
     {
-        s_scheduled[id] = new Notification { Delay = delay, Due = DateTime.Now + delay, Message = message };
-        Debug.Log("Notification " + id + " scheduled in " + delay + " (" + s_scheduled[id].Due.ToString("u") + "): " + title + " - " + message);
+        s_scheduled[id] = new Notification { Delay = delay, Message = message };
+        Debug.Log("Notification " + id + " scheduled in " + delay + ": " + title + " - " + message);
     }
 
     public static void CancelNotification(int id)

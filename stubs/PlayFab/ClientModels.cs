@@ -27,7 +27,7 @@ namespace PlayFab.ClientModels
 
     public class GetLeaderboardRequest { public string StatisticName; public int StartPosition; public int? MaxResultsCount; }
     public class GetLeaderboardAroundPlayerRequest { public string StatisticName; public int? MaxResultsCount; }
-    public class GetFriendLeaderboardRequest { public string StatisticName; public int StartPosition; public int? MaxResultsCount; public bool IncludeFacebookFriends; }
+    public class GetFriendLeaderboardRequest { public string StatisticName; public int? MaxResultsCount; public bool IncludeFacebookFriends; }
     public class GetLeaderboardResult { public List<PlayerLeaderboardEntry> Leaderboard; }
     public class GetLeaderboardAroundPlayerResult { public List<PlayerLeaderboardEntry> Leaderboard; }
     public class GetFriendLeaderboardResult { public List<PlayerLeaderboardEntry> Leaderboard; }

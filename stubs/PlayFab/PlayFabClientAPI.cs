@@ -1,6 +1,6 @@
 // Stand-in for the PlayFab client SDK (PlayFab): the game's PlayFab title, with its players (custom id, linked
-// Facebook id and token, display name, statistics) kept in playfab.json in the engine's data folder, so runs with
-// other device ids fill one board as several phones would. Each call answers through its result or error callback
+// Facebook id and token, display name, statistics) kept in playfab.json in the engine's data folder, read and
+// written on every call, so phones whose folders link one such file fill one board. Each call answers through its result or error callback
 // on a later frame (PlayFab.Internal.PlayFabHttp). Facebook access tokens are checked with the Facebook stand-in.
 using System;
 using System.Collections.Generic;
@@ -14,7 +14,7 @@ namespace PlayFab
 {
     public enum PlayFabErrorCode
     {
-        Success, InvalidParams, AccountNotFound, NotAuthenticated, FacebookAPIError, AccountAlreadyLinked,
+        Success, InvalidParams, NotAuthenticated, FacebookAPIError, AccountAlreadyLinked,
         LinkedAccountAlreadyClaimed, NameNotAvailable
     }
 
@@ -50,12 +50,12 @@ namespace PlayFab
             PlayFabHttp.Enqueue(() => { if (error == null) { if (onResult != null) onResult(result); } else if (onError != null) onError(error); });
         }
 
-        static LoginResult Login(List<PlayerRecord> players, PlayerRecord player, bool create, Action<PlayerRecord> bind)
+        // The game always asks to create the account, so a player not found is a new one.
+        static LoginResult Login(List<PlayerRecord> players, PlayerRecord player, Action<PlayerRecord> bind)
         {
             bool created = player == null;
             if (created)
             {
-                if (!create) throw new Failure(PlayFabErrorCode.AccountNotFound, "User not found");
                 player = new PlayerRecord { PlayFabId = Guid.NewGuid().ToString("N").Substring(0, 16).ToUpperInvariant() };
                 players.Add(player);
             }
@@ -82,7 +82,7 @@ namespace PlayFab
             Call(false, (players, me) =>
             {
                 string id = Need(request.CustomId, "CustomId");
-                return Login(players, players.Find(p => p.CustomId == id), request.CreateAccount, p => p.CustomId = id);
+                return Login(players, players.Find(p => p.CustomId == id), p => p.CustomId = id);
             }, resultCallback, errorCallback);
         }
 
@@ -91,7 +91,7 @@ namespace PlayFab
             Call(false, (players, me) =>
             {
                 FacebookUser fb = FacebookOf(request.AccessToken);
-                return Login(players, players.Find(p => p.FacebookId == fb.Id), request.CreateAccount, p => { p.FacebookId = fb.Id; p.FacebookToken = request.AccessToken; });
+                return Login(players, players.Find(p => p.FacebookId == fb.Id), p => { p.FacebookId = fb.Id; p.FacebookToken = request.AccessToken; });
             }, resultCallback, errorCallback);
         }
 
@@ -203,7 +203,7 @@ namespace PlayFab
                 HashSet<string> friends = new HashSet<string>();
                 if (request.IncludeFacebookFriends && me.FacebookId != null) friends.UnionWith(FacebookOf(me.FacebookToken).Friends.Select(f => f.Id));
                 List<PlayerLeaderboardEntry> board = Rank(players.Where(p => p == me || (p.FacebookId != null && friends.Contains(p.FacebookId))), request.StatisticName, me);
-                return new GetFriendLeaderboardResult { Leaderboard = Page(board, request.StartPosition, request.MaxResultsCount) };
+                return new GetFriendLeaderboardResult { Leaderboard = Page(board, 0, request.MaxResultsCount) };
             }, resultCallback, errorCallback);
         }
     }

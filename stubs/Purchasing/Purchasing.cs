@@ -1,13 +1,12 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing): initialisation hands the listener a store controller with the
-// products the builder added, each listed at StandardPurchasingModule.Instance().Price (host-settable, "$0.99" at
-// first). The store answers unpaid: a purchase ends in OnPurchaseFailed(PaymentDeclined), unless the host or a test
-// called StandardPurchasingModule.AllowNextPurchase(), when it pays, gives the product a receipt and calls
-// ProcessPurchase. The Apple extension's RestoreTransactions hands back the non-consumables paid for.
+// products the builder added, each listed at StandardPurchasingModule.Instance().Price, which the store leaves
+// unset unless a test sets it. The store answers unpaid: a purchase ends in OnPurchaseFailed(PaymentDeclined),
+// unless a test's own call to StandardPurchasingModule.AllowNextPurchase() came first, when it pays, gives the
+// product a receipt and calls ProcessPurchase. The Apple extension's RestoreTransactions hands back the
+// non-consumables paid for.
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text.Json;
-using UnityEngine.Purchasing.Security;
 
 namespace UnityEngine.Purchasing
 {
@@ -22,10 +21,10 @@ namespace UnityEngine.Purchasing
         static StandardPurchasingModule() { EngineHost.Resetting += () => s_instance = null; }
         public static StandardPurchasingModule Instance() { return s_instance ?? (s_instance = new StandardPurchasingModule()); }
 
-        public string Price { get; set; } = "$0.99";
+        public string Price { get; set; }
         internal bool m_payNext;
 
-        // Host/test hook: the store pays the next purchase instead of declining it.
+        // For a test's own call only: the store pays the next purchase instead of declining it.
         public static void AllowNextPurchase() { Instance().m_payNext = true; }
     }
 
@@ -90,9 +89,8 @@ namespace UnityEngine.Purchasing
         void InitiatePurchase(Product product);
     }
 
-    public interface IStoreExtension { }
-    public interface IAppleExtensions : IStoreExtension { void RestoreTransactions(Action<bool> callback); }
-    public interface IExtensionProvider { T GetExtension<T>() where T : IStoreExtension; }
+    public interface IAppleExtensions { void RestoreTransactions(Action<bool> callback); }
+    public interface IExtensionProvider { T GetExtension<T>(); }
 
     public static class UnityPurchasing
     {
@@ -134,15 +132,12 @@ namespace UnityEngine.Purchasing
                 return;
             }
             module.m_payNext = false;
-            product.receipt = JsonSerializer.Serialize(new PurchaseReceipt
-            {
-                productID = product.definition.id, transactionID = Guid.NewGuid().ToString("N"), purchaseDate = DateTime.UtcNow
-            });
+            product.receipt = Guid.NewGuid().ToString("N");
             Debug.Log("Store: " + product.definition.id + " paid " + product.metadata.localizedPriceString);
             Debug.Log("Store: purchase of " + product.definition.id + " processed: " + m_listener.ProcessPurchase(new PurchaseEventArgs(product)));
         }
 
-        public T GetExtension<T>() where T : IStoreExtension { return this is T extension ? extension : default(T); }
+        public T GetExtension<T>() { return this is T extension ? extension : default(T); }
 
         public void RestoreTransactions(Action<bool> callback)
         {
@@ -153,13 +148,8 @@ namespace UnityEngine.Purchasing
     }
 }
 
+// IAPManager imports this namespace (receipt validation) and calls nothing in it; this type keeps the namespace.
 namespace UnityEngine.Purchasing.Security
 {
-    // What the store stand-in records of a paid purchase; Product.receipt carries it as JSON.
-    public class PurchaseReceipt
-    {
-        public string productID { get; set; }
-        public string transactionID { get; set; }
-        public DateTime purchaseDate { get; set; }
-    }
+    public class PurchaseReceipt { }
 }

@@ -24,8 +24,7 @@ namespace UnityEngine {
         public override int GetHashCode() => base.GetHashCode();
         public override string ToString() => name + " (" + GetType().FullName + ")";
 
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Scene.Clone(original, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Scene.Clone(original, position, rotation);
 
         /// <summary>The one scene here is never unloaded, so a root object already lives on; like Unity, it warns for the others.</summary>
         public static void DontDestroyOnLoad(Object target) {
@@ -37,8 +36,6 @@ namespace UnityEngine {
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
         public static T[] FindObjectsOfType<T>() where T : Object => Scene.Find(typeof(T)).Cast<T>().ToArray();
     }
-
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
     public sealed class GameObject : Object {
         internal bool m_activeSelf = true;
@@ -93,13 +90,10 @@ namespace UnityEngine {
         }
 
         /// <summary>Calls the named method on every MonoBehaviour of this object (disabled ones too); inactive objects get nothing.</summary>
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
+        public void SendMessage(string methodName, object value = null) {
             if (!activeInHierarchy) return;
-            bool found = false;
             foreach (Component c in m_components.ToArray())
-                if (c is MonoBehaviour b && !b.m_destroyed) found |= Scene.Call(b, methodName, value);
-            if (!found && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver! (" + m_name + ")");
+                if (c is MonoBehaviour b && !b.m_destroyed) Scene.Call(b, methodName, value);
         }
 
         public static GameObject FindGameObjectWithTag(string tag) =>
@@ -153,15 +147,13 @@ namespace UnityEngine {
         public void StopCoroutine(Coroutine routine) => routine?.Stop();
     }
 
-    public class YieldInstruction { }
-
-    public sealed class WaitForSeconds : YieldInstruction {
+    public sealed class WaitForSeconds {
         internal readonly float m_seconds;
         public WaitForSeconds(float seconds) { m_seconds = seconds; }
     }
 
     /// <summary>A running coroutine; it may yield another coroutine, an IEnumerator, WaitForSeconds, or anything else (next frame).</summary>
-    public sealed class Coroutine : YieldInstruction {
+    public sealed class Coroutine {
         internal readonly MonoBehaviour m_owner;
         internal readonly IEnumerator m_routine;
         internal bool m_done, m_stopped;
@@ -271,9 +263,6 @@ namespace UnityEngine {
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class HideInInspector : Attribute { }
 
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeField : Attribute { }
-
     /// <summary>The scene: every live GameObject, running coroutines, and the message dispatch.</summary>
     internal static class Scene {
         internal static readonly List<GameObject> s_objects = new List<GameObject>();
@@ -297,9 +286,9 @@ namespace UnityEngine {
         }
 
         /// <summary>Calls the message if the behaviour has it; an exception is logged as Unity does. Returns whether it exists.</summary>
-        internal static bool Call(MonoBehaviour b, string name, object arg = null) {
+        internal static void Call(MonoBehaviour b, string name, object arg = null) {
             MethodInfo m = Method(b.GetType(), name);
-            if (m == null) return false;
+            if (m == null) return;
             ParameterInfo[] ps = m.GetParameters();
             try {
                 object r = m.Invoke(b, ps.Length == 0 ? null : new[] { arg });
@@ -307,7 +296,6 @@ namespace UnityEngine {
             }
             catch (TargetInvocationException e) { Debug.LogError(e.InnerException); }
             catch (ArgumentException) { Debug.LogError("Message " + name + " has the wrong argument type on " + b.name); }
-            return true;
         }
 
         /// <summary>Sends Awake/OnEnable/OnDisable down a hierarchy after its activity may have changed.</summary>
@@ -381,7 +369,7 @@ namespace UnityEngine {
             for (Type t = src.GetType(); !s_core.Contains(t); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
                     object v = f.GetValue(src);
-                    bool serialized = (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsInitOnly;
+                    bool serialized = f.IsPublic && !f.IsInitOnly;
                     if (v is Object o) v = map.TryGetValue(o, out Object m) ? m : o;
                     else if (v is Array a) {
                         var copy = (Array)a.Clone();

@@ -14,14 +14,13 @@ namespace UnityEngine {
         static string s_dataPath;
         static TextWriter s_log;
 
-        /// <summary>Folder of the PlayerPrefs file and the stand-ins' files; default "data" beside the program.</summary>
+        /// <summary>Folder of the PlayerPrefs file and the stand-ins' files, set by the host.</summary>
         public static string DataPath {
-            get => s_dataPath ??= Path.Combine(AppContext.BaseDirectory, "data");
+            get => s_dataPath;
             set { s_dataPath = value; PlayerPrefs.Drop(); }
         }
-        public static string DeviceId { get; set; } =
-            Convert.ToHexString(System.Security.Cryptography.SHA1.HashData(System.Text.Encoding.UTF8.GetBytes(Environment.MachineName + Environment.UserName))).ToLowerInvariant();
-        public static float FrameStep { get; set; } = 1f / 60f;
+        public static string DeviceId { get; set; }
+        public static float FrameStep { get; } = 1f / 60f;
         public static bool QuitRequested { get; internal set; }
         public static TextWriter LogWriter { get => s_log ?? Console.Out; set => s_log = value; }
         public static event Action Resetting;

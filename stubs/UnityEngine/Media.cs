@@ -1,6 +1,6 @@
 // Stand-in for the engine's rendering and media components: Renderer, MeshRenderer, SpriteRenderer,
 // ParticleSystem, AudioSource, AudioClip, Camera and WWW. No pixels or sound are produced: each keeps
-// the state the game reads back (enabled, colour, playing, clip, volume, time).
+// the state the game reads back (enabled, colour, clip, volume, whether a sound plays).
 using System;
 using System.IO;
 
@@ -18,34 +18,14 @@ namespace UnityEngine
         public Color color = Color.white;
     }
 
+    // Particles are only drawn, and nothing is drawn here: the game starts, stops and advances its systems
+    // and reads nothing back, so these calls change nothing.
     public class ParticleSystem : Component
     {
-        bool m_playing;
         public Color startColor = Color.white;
-        public float time { get; private set; }
-
-        public void Play(bool withChildren = true)
-        {
-            if (!m_playing) time = 0f;
-            m_playing = true;
-            if (withChildren) foreach (ParticleSystem p in Children()) p.Play(false);
-        }
-
-        public void Stop(bool withChildren = true)
-        {
-            m_playing = false;
-            if (withChildren) foreach (ParticleSystem p in Children()) p.Stop(false);
-        }
-
-        // Advances the system by t seconds (from the start when restart), as the engine does for a paused system.
-        public void Simulate(float t, bool withChildren = true, bool restart = true)
-        {
-            time = restart ? t : time + t;
-            if (withChildren) foreach (ParticleSystem p in Children()) p.Simulate(t, false, restart);
-        }
-
-        ParticleSystem[] Children() =>
-            Array.FindAll(GetComponentsInChildren<ParticleSystem>(), p => p != this);
+        public void Play() { }
+        public void Stop() { }
+        public void Simulate(float t, bool withChildren = true, bool restart = true) { }
     }
 
     public sealed class AudioClip : Object

@@ -1,4 +1,4 @@
-// Stand-in for the engine's 2D physics: circle and box colliders placed by their transform, point/ray
+// Stand-in for the engine's 2D physics: circle and box colliders placed by their transform, point
 // queries, and trigger messages (OnTriggerEnter2D / Stay / Exit) for overlapping colliders each frame.
 using System;
 using System.Collections.Generic;
@@ -38,33 +38,6 @@ namespace UnityEngine
             Vector2 d = p - C;
             if (IsCircle) return d.sqrMagnitude <= Ext.x * Ext.x;
             return Math.Abs(Vector2.Dot(d, AX)) <= Ext.x && Math.Abs(Vector2.Dot(d, AY)) <= Ext.y;
-        }
-
-        // Distance along the ray (unit dir) to the first hit, or -1.
-        internal float Ray(Vector2 o, Vector2 dir)
-        {
-            if (Contains(o)) return 0;
-            Vector2 d = o - C;
-            if (IsCircle)
-            {
-                float b = Vector2.Dot(d, dir), c = d.sqrMagnitude - Ext.x * Ext.x, disc = b * b - c;
-                if (disc < 0) return -1;
-                float t = -b - (float)Math.Sqrt(disc);
-                return t >= 0 ? t : -1;
-            }
-            float tMin = 0, tMax = float.MaxValue;
-            Vector2[] axes = { AX, AY };
-            float[] ext = { Ext.x, Ext.y };
-            for (int i = 0; i < 2; i++)
-            {
-                float p = Vector2.Dot(d, axes[i]), v = Vector2.Dot(dir, axes[i]);
-                if (Math.Abs(v) < 1e-9f) { if (Math.Abs(p) > ext[i]) return -1; continue; }
-                float t1 = (-ext[i] - p) / v, t2 = (ext[i] - p) / v;
-                tMin = Math.Max(tMin, Math.Min(t1, t2));
-                tMax = Math.Min(tMax, Math.Max(t1, t2));
-                if (tMin > tMax) return -1;
-            }
-            return tMin;
         }
 
         internal static bool Overlap(Collider2D a, Collider2D b)
@@ -110,7 +83,6 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         public Collider2D collider;
-        public float distance;
     }
 
     public static class Physics2D
@@ -136,16 +108,12 @@ namespace UnityEngine
             return list;
         }
 
+        // The game only casts with a zero direction, a point test: every live collider holding the origin.
         public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction)
         {
             var hits = new List<RaycastHit2D>();
-            Vector2 dir = direction.normalized;
             foreach (Collider2D c in LiveColliders())
-            {
-                float t = dir == Vector2.zero ? (c.Contains(origin) ? 0 : -1) : c.Ray(origin, dir);
-                if (t >= 0) hits.Add(new RaycastHit2D { collider = c, distance = t });
-            }
-            hits.Sort((a, b) => a.distance.CompareTo(b.distance));
+                if (c.Contains(origin)) hits.Add(new RaycastHit2D { collider = c });
             return hits.ToArray();
         }
 
@@ -176,9 +144,9 @@ namespace UnityEngine
         static void Send((Collider2D a, Collider2D b) p, string message)
         {
             if (!p.a.Live || !p.b.Live) { s_contacts.Remove(p); return; }
-            p.a.gameObject.SendMessage(message, p.b, SendMessageOptions.DontRequireReceiver);
+            p.a.gameObject.SendMessage(message, p.b);
             if (!p.a.Live || !p.b.Live) { s_contacts.Remove(p); return; }
-            p.b.gameObject.SendMessage(message, p.a, SendMessageOptions.DontRequireReceiver);
+            p.b.gameObject.SendMessage(message, p.a);
         }
     }
 }

@@ -8,16 +8,12 @@ using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine.Analytics
 {
-    public enum AnalyticsResult { Ok, InvalidData }
-
     public static class Analytics
     {
-        public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
+        public static void CustomEvent(string customEventName, IDictionary<string, object> eventData)
         {
-            if (string.IsNullOrEmpty(customEventName)) return AnalyticsResult.InvalidData;
             string values = eventData == null ? "" : string.Join(", ", eventData.Select(kv => kv.Key + "=" + kv.Value));
             Debug.Log("Analytics event " + customEventName + " {" + values + "}");
-            return AnalyticsResult.Ok;
         }
     }
 }

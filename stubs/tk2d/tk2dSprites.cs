@@ -29,13 +29,12 @@ public class tk2dTextMesh : MonoBehaviour
 	public Color color = Color.white;
 }
 
-// Plays the clip named DefaultClipName; no frames are shown, only whether it plays.
+// An animation is only drawn frames, and nothing is drawn here: the game starts and stops it and reads
+// nothing back, so these calls change nothing.
 public class tk2dSpriteAnimator : MonoBehaviour
 {
-	public string DefaultClipName = "";
-	public bool Playing { get; private set; }
-	public void Play() { Playing = true; }
-	public void StopAndResetFrame() { Playing = false; }
+	public void Play() { }
+	public void StopAndResetFrame() { }
 }
 
 public class tk2dCamera : MonoBehaviour { public float ZoomFactor = 1f; }

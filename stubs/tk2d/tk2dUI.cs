@@ -39,15 +39,14 @@ public class tk2dUIItem : MonoBehaviour
 	{
 		if (handlers != null) handlers(this);
 		if (sendMessageTarget != null && !string.IsNullOrEmpty(method))
-			sendMessageTarget.SendMessage(method, this, SendMessageOptions.DontRequireReceiver);
+			sendMessageTarget.SendMessage(method, this);
 	}
 }
 
 public class tk2dUIToggleButton : MonoBehaviour
 {
-	public tk2dUIItem uiItem;
 	public bool IsOn { get; set; }
-	internal tk2dUIItem Item { get { if (uiItem == null) uiItem = GetComponent<tk2dUIItem>(); return uiItem; } }
+	internal tk2dUIItem Item { get { return GetComponent<tk2dUIItem>(); } }
 }
 
 // One button of ToggleBtns is on: a click on a button's item selects it. Setting SelectedIndex turns on that
@@ -70,7 +69,7 @@ public class tk2dUIToggleButtonGroup : MonoBehaviour
 			m_selectedIndex = value;
 			for (int i = 0; i < m_toggleBtns.Length; i++) m_toggleBtns[i].IsOn = i == value;
 			if (sendMessageTarget != null && !string.IsNullOrEmpty(SendMessageOnChangeMethodName))
-				sendMessageTarget.SendMessage(SendMessageOnChangeMethodName, this, SendMessageOptions.DontRequireReceiver);
+				sendMessageTarget.SendMessage(SendMessageOnChangeMethodName, this);
 		}
 	}
 
