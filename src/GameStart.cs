@@ -286,7 +286,7 @@ public static partial class GameStart {
 			Level(40, 0.7f, 1f, Meteor(ENEMY_TYPE.NORMAL, 120, 3, 40, 3), Meteor(ENEMY_TYPE.SIN_WAVE, 100, 2, 20, 1),
 				Meteor(ENEMY_TYPE.SPIRAL, 80, 2), Meteor(ENEMY_TYPE.SPLITTER, 100, 1, 30, 1)),
 			Level(70, 0.6f, 0.9f, Meteor(ENEMY_TYPE.NORMAL, 140, 3, 50, 4), Meteor(ENEMY_TYPE.SIN_WAVE, 120, 2, 30, 2),
-				Meteor(ENEMY_TYPE.SPIRAL, 90, 2, 20, 1), Meteor(ENEMY_TYPE.SPLITTER, 120, 2, 40, 2)) };
+				Meteor(ENEMY_TYPE.SPIRAL, 90, 2), Meteor(ENEMY_TYPE.SPLITTER, 120, 2, 40, 2)) };
 
 		// Powers unlock at the even ranks 2..20 (machine gun, metal wall and time slow first); tiers II and III 20 and 40 ranks later.
 		PowerUpManager powers = Add<PowerUpManager>("PowerUpManager", root);

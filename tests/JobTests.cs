@@ -123,6 +123,8 @@ public class JobTests {
                 return sin && spiral && split && clones && reflected && raised > maxCap;
             }, 60f);
             Assert.False(shieldFar, "shield drops at its distance");
+            // a spiral never drops its shield (EnemySpiral.Update skips Enemy.Update), so no level gives it one
+            Assert.DoesNotContain(levels.m_levelList.SelectMany(l => l.m_enemyDataList), d => d.m_enemyType == ENEMY_TYPE.SPIRAL && d.m_shieldChance > 0);
             Assert.False(overCap, "shield cap");
             Assert.True(raised > maxCap, "dropped shields' slots come back when their meteors go: " + raised);
             Assert.True(sin && spiral && split, "meteor kinds");
