@@ -1,7 +1,8 @@
 // Stand-in for the PlayFab client SDK (PlayFab): the game's PlayFab title, with its players (custom id, linked
 // Facebook id and token, display name, statistics) kept in playfab.json in the engine's data folder, read and
-// written on every call, so phones whose folders link one such file fill one board. Each call answers through its result or error callback
-// on a later frame (PlayFab.Internal.PlayFabHttp). Facebook access tokens are checked with the Facebook stand-in.
+// written on every call, so phones whose folders link one such file fill one board. Each call answers through
+// its result or error callback on a later frame (PlayFab.Internal.PlayFabHttp). Facebook access tokens are
+// checked with the Facebook stand-in.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -285,7 +285,7 @@ namespace UnityEngine {
             return s_methods[(type, name)] = m;
         }
 
-        /// <summary>Calls the message if the behaviour has it; an exception is logged as Unity does. Returns whether it exists.</summary>
+        /// <summary>Calls the message if the behaviour has it; an exception is logged as Unity does.</summary>
         internal static void Call(MonoBehaviour b, string name, object arg = null) {
             MethodInfo m = Method(b.GetType(), name);
             if (m == null) return;
