@@ -60,11 +60,13 @@ public class AdManager : MonoSingleton<AdManager> {
         }
 
         if (bLoadAdMobRequest) {
+            if (m_admobInterstitial != null) m_admobInterstitial.Destroy();
             m_admobInterstitial = LoadAdMobRequest();
         }
     }
 
     void OnAdmobAdDidClose(object sender, System.EventArgs e) {
+        m_admobInterstitial.Destroy();
         m_admobInterstitial = LoadAdMobRequest();
         Debug.Log("Closing AdMob");
     }

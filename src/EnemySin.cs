@@ -37,6 +37,7 @@ public class EnemySin : Enemy {
 	{
 		base.InitEnemyProperties (spawner, degree, speed, shieldDuration, gameTime);
 		
+		m_time = 0f;
 		m_frequency = 10f;
 		m_magnitude = 600f;
 		m_degreeInRad = (degree + GameUtils.SPRITE_ROT_OFFSET) * Mathf.Deg2Rad;

@@ -21,7 +21,7 @@ public class EnemySpiral : Enemy {
 	protected override void Update () {
 		if (m_isMoving) {
 
-			m_rotTime += Time.deltaTime / m_rotDuration;
+			m_rotTime += Time.deltaTime * m_gameTime / m_rotDuration;
 			
 			if (m_rotTime > 1f) {
 				m_rotTime = 1f;
@@ -30,8 +30,8 @@ public class EnemySpiral : Enemy {
 			m_rotDegree = Mathf.Lerp(0f, 360f, m_rotTime);
 			
 			// Velocity was normalised at init, so m_speed is counted here just once. Base.Update
-			// is not called, so slow motion and shield drop-off do not apply.
-			m_posOffset += m_velocity * m_speed * Time.deltaTime;
+			// is not called, so m_gameTime is applied here for slow motion; shield drop-off does not apply.
+			m_posOffset += m_velocity * m_speed * Time.deltaTime * m_gameTime;
 			
 			if (m_isInversed) {
 				m_rotDegree = -m_rotDegree;

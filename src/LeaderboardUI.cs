@@ -257,8 +257,8 @@ public class LeaderboardUI : UIBase
 			num = MonoSingleton<PlayFabManager>.Instance.GetLeaderboardList( m_viewType ).Count;
 		}
 
-		// Content length uses the full list count, even past the pool size.
-		m_scrollArea.ContentLength = Mathf.Abs( m_contentOffsetY ) * num;
+		// Content length counts only the rows the pool can show.
+		m_scrollArea.ContentLength = Mathf.Abs( m_contentOffsetY ) * Mathf.Min( num, m_contentList.Count );
 	}
 
 	void UpdateToggleButtonState( tk2dUIToggleButton btn )
@@ -306,7 +306,7 @@ public class LeaderboardUI : UIBase
 
 		if( OnMoreLeaderboardClicked != null )
 		{
-			OnMoreLeaderboardClicked( m_isMoreShown, m_showMoreDuration );
+			OnMoreLeaderboardClicked( m_isMoreShown, m_isMoreShown ? m_showMoreDuration : m_showMoreDuration * 0.5f );
 		}
 	}
 

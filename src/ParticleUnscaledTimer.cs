@@ -60,12 +60,12 @@ public class ParticleUnscaledTimer : MonoBehaviour {
             if (Time.timeScale < 0.5f) {
                 for (int i = 0; i < m_particles.Length; i++) {
                     // restart is false, so each call advances the system by the delta instead of
-                    // starting over.
-                    m_particles[i].Simulate (Time.unscaledDeltaTime, true, false);
+                    // starting over. Children in the array are not simulated a second time.
+                    m_particles[i].Simulate (Time.unscaledDeltaTime, !m_includeChildren, false);
                 }
             } else {
                 for (int i = 0; i < m_particles.Length; i++) {
-                    m_particles[i].Simulate (Time.deltaTime * m_customTimeScale, true, false);
+                    m_particles[i].Simulate (Time.deltaTime * m_customTimeScale, !m_includeChildren, false);
                 }
             }
         }

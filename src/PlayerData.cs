@@ -263,8 +263,8 @@ public class PlayerData : MonoSingleton<PlayerData> {
 		// Overwrite the top score, set to 0 to void any score this user made
 		if(value) SetTopScore(0, true);
 
-		// This write is not followed by Save, unlike the other setters here.
 		ObscuredPrefs.SetBool("_follow_social_", value);
+		ObscuredPrefs.Save();
 	}
 	#endregion
 

@@ -17,6 +17,7 @@ public class Wall : MonoBehaviour {
     private bool m_isGodMode;
     private Collider2D m_collider;
     private Sequence m_flashSequence;
+    private Tweener m_shieldFadeOutTweener;
 
 	void Awake () {
         m_flashSequence = null;
@@ -33,6 +34,8 @@ public class Wall : MonoBehaviour {
     public void SetIsInvincible(bool value) {
         if (m_isInvincible != value) {
             if (value) {
+                // A fade-out still running would deactivate the shield again when it completes.
+                if (m_shieldFadeOutTweener != null) m_shieldFadeOutTweener.Kill();
                 m_shieldSprite.gameObject.SetActive(true);
                 TweenUtils.FadeIn(m_shieldSprite, 0.4f, true).SetUpdate(true);
             }
@@ -46,7 +49,7 @@ public class Wall : MonoBehaviour {
                 if (m_shieldSprite.gameObject.activeSelf) {
                     // The sprite is deactivated only after the fade finishes, so it stays active
                     // and visible until then.
-                    TweenUtils.FadeOut(m_shieldSprite, 0.4f).SetUpdate(true).OnComplete(() => {
+                    m_shieldFadeOutTweener = TweenUtils.FadeOut(m_shieldSprite, 0.4f).SetUpdate(true).OnComplete(() => {
                         OnSpriteFadedOut(m_shieldSprite);
                     });
                 }

@@ -26,11 +26,11 @@ public class RuleTests {
     }
 
     // The spawner with one kind of meteor; levels held (test mode) so it keeps this data.
-    static EnemySpawner Spawner(int perSpawn, int speed, int shieldChance = 0, int maxShields = 0) {
+    static EnemySpawner Spawner(int perSpawn, int speed, int shieldChance = 0, int maxShields = 0, ENEMY_TYPE type = ENEMY_TYPE.NORMAL) {
         Object.FindObjectOfType<LevelManager>()._SetTestMode(true);
         EnemySpawner spawner = Object.FindObjectOfType<EnemySpawner>();
         spawner.SetSpawnerAttribute(new LevelData { m_spawnDelayRange = new RangeValueFloat(1f, 1f), m_enemyDataList = new List<EnemyData> { new EnemyData {
-            m_enemyType = ENEMY_TYPE.NORMAL, m_multiSpawnRange = new RangeValueInt(perSpawn, perSpawn), m_speed = speed,
+            m_enemyType = type, m_multiSpawnRange = new RangeValueInt(perSpawn, perSpawn), m_speed = speed,
             m_shieldChance = shieldChance, m_maxShieldCount = maxShields } } }, 275f);
         return spawner;
     }
@@ -260,6 +260,18 @@ public class RuleTests {
         }
     }
 
+    [Fact]
+    public void SlowMotion_SlowsASpiralAsEveryMeteor() {
+        using (new GameHost()) {
+            EnemySpawner spawner = Spawner(1, 100, type: ENEMY_TYPE.SPIRAL);
+            spawner.SetIsSlowMo(true);
+            spawner.Spawn();
+            EngineHost.Advance(2f);
+            // at a fifth of its speed its centre drifts 40 (not 200) out, and it turns on a radius of 60
+            Assert.InRange(spawner.EnemyList.Single().transform.localPosition.magnitude, 0f, 100f);
+        }
+    }
+
     // ---- GameUtils, UIUtils
 
     [Fact]
@@ -346,6 +358,22 @@ public class RuleTests {
             string[] rows = Object.FindObjectsOfType<LeaderboardContentUI>().OrderByDescending(r => r.transform.localPosition.y)
                 .Select(r => r.m_rank.text + "|" + r.m_name.text + "|" + r.m_baseSprite.CurrentSpriteName).ToArray();
             Assert.Equal(new[] { "No.01|Alex - Alexandria Montg|leaderboardbar02", "No.02|Player|leaderboardbar03" }, rows);
+        }
+    }
+
+    [Fact]
+    public void FriendsBoard_LongerThanThePool_ScrollsOnlyThePooledRows() {
+        string path = Directory.CreateTempSubdirectory("game-test").FullName;
+        File.WriteAllText(Path.Combine(path, "playfab.json"), System.Text.Json.JsonSerializer.Serialize(Enumerable.Range(0, 11).Select(i => new {
+            PlayFabId = "F" + i, FacebookId = "5" + i, DisplayName = "Friend" + i, Statistics = new Dictionary<string, int> { { PlayFabManager.TOP_SCORE_STAT, i + 1 } } })));
+        using (GameHost me = new GameHost(path)) {
+            me.Wait(0.5f);
+            me.Facebook("100", "Me", Enumerable.Range(0, 11).SelectMany(i => new[] { "5" + i, "Friend" + i }).ToArray());
+            me.EndRound(3);
+            ConnectFacebook(me); // the friends board is fetched with 100 entries: 12 for 10 pooled rows
+            LeaderboardUI board = Menus.m_endMenu.m_leaderboardUI;
+            Assert.Equal(12, Online.GetLeaderboardList(LEADERBOARD_TYPE.FRIENDS).Count);
+            Assert.Equal(Object.FindObjectsOfType<LeaderboardContentUI>().Length * Math.Abs(board.m_contentOffsetY), board.m_scrollArea.ContentLength);
         }
     }
 

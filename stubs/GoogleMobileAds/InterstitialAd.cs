@@ -1,6 +1,6 @@
 // Stand-in for the Google Mobile Ads SDK (GoogleMobileAds.Api): an interstitial loads at once for any ad unit id
-// given a request, reports loaded, and on Show is logged as shown and closed (OnAdClosed). ShownCount counts the
-// interstitials shown since the engine's last reset.
+// given a request, reports loaded, and on Show is logged as shown and closed (OnAdClosed); Destroy unloads it and
+// drops its listeners. ShownCount counts the interstitials shown since the engine's last reset.
 using System;
 using UnityEngine;
 
@@ -46,6 +46,13 @@ namespace GoogleMobileAds.Api
             ShownCount++;
             Debug.Log("AdMob interstitial shown and closed: " + m_adUnitId);
             if (OnAdClosed != null) OnAdClosed(this, EventArgs.Empty);
+        }
+
+        public void Destroy()
+        {
+            m_loaded = false;
+            OnAdClosed = null;
+            OnAdFailedToLoad = null;
         }
     }
 }
