@@ -37,7 +37,7 @@ public class CameraManager : MonoSingleton<CameraManager> {
 		if(!m_isActive) return;
 
 		if(Input.GetMouseButton(0)) {
-			Vector2 mousePos = (Vector2)m_camera.ScreenToWorldPoint(Input.mousePosition);
+			Vector2 mousePos = m_camera.ScreenToWorldPoint(Input.mousePosition);
 			// The screen point computed above is replaced by the player's weapon position, so the
 			// camera follows the weapon, not the touch.
 			mousePos = MonoSingleton<GameManager>.Instance.m_player.Weapon.transform.position;

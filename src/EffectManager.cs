@@ -43,7 +43,7 @@ public class EffectManager : MonoSingleton<EffectManager> {
 		// Init pools
 		m_laserDeadEffectPool = new Stack<tk2dBaseSprite>(30);
 		for(int i = 0; i < 30; ++i) {
-			GameObject go = Instantiate(m_laserDeadPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+			GameObject go = Instantiate(m_laserDeadPrefab, Vector3.zero, Quaternion.identity);
 			go.transform.parent = trans;
 			tk2dBaseSprite sprite = go.GetComponent<tk2dBaseSprite>();
 			m_laserDeadEffectPool.Push(sprite);
@@ -52,7 +52,7 @@ public class EffectManager : MonoSingleton<EffectManager> {
 
 		m_burstEffectPool = new Stack<BurstEffect>(40);
 		for(int i = 0; i < 40; ++i) {
-			GameObject go = Instantiate(m_burstPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+			GameObject go = Instantiate(m_burstPrefab, Vector3.zero, Quaternion.identity);
 			go.transform.parent = trans;
 			BurstEffect controller = go.GetComponent<BurstEffect>();
 			// Burst effects return themselves through this event; each is subscribed once here for
@@ -64,7 +64,7 @@ public class EffectManager : MonoSingleton<EffectManager> {
 
 		m_lightningPool = new Stack<LightningController>(15);
 		for(int i = 0; i < 15; ++i) {
-			GameObject go = Instantiate(m_lightningControllerPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+			GameObject go = Instantiate(m_lightningControllerPrefab, Vector3.zero, Quaternion.identity);
 			go.transform.parent = trans;
 			LightningController controller = go.GetComponent<LightningController>();
 			m_lightningPool.Push(controller);
@@ -73,7 +73,7 @@ public class EffectManager : MonoSingleton<EffectManager> {
 
 		m_trackerEffectPool = new Stack<tk2dBaseSprite>(15);
 		for(int i = 0; i < 15; ++i) {
-			GameObject go = Instantiate(m_trackerPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+			GameObject go = Instantiate(m_trackerPrefab, Vector3.zero, Quaternion.identity);
 			go.transform.parent = trans;
 			tk2dBaseSprite sprite = go.GetComponent<tk2dBaseSprite>();
 			m_trackerEffectPool.Push(sprite);

@@ -52,7 +52,7 @@ public class Enemy : MonoBehaviour {
 		m_defaultScale = m_sprite.scale.x;
 
 		if (m_shieldPrefab != null) {
-			GameObject shield = Instantiate (m_shieldPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+			GameObject shield = Instantiate (m_shieldPrefab, Vector3.zero, Quaternion.identity);
 			shield.transform.parent = m_transform;
 			shield.transform.localPosition = Vector3.zero;		
 			m_shield = shield.GetComponent<Shield>();
@@ -65,7 +65,7 @@ public class Enemy : MonoBehaviour {
 	// Update is called once per frame
 	protected virtual void Update () {
 		if (m_isMoving) {
-			Vector2 position = (Vector2)m_transform.localPosition;
+			Vector2 position = m_transform.localPosition;
 			// Until the scale-in tween ends the meteor ignores slow motion, so it leaves the
 			// centre at full speed.
 			if (m_isAppeared) {

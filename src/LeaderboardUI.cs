@@ -67,7 +67,7 @@ public class LeaderboardUI : UIBase
 
 		for( int i=0; i<m_maxContentCount; i++ )
 		{
-			GameObject uiGameObject = Instantiate( m_contentPrefab, Vector3.zero, Quaternion.identity ) as GameObject;
+			GameObject uiGameObject = Instantiate( m_contentPrefab, Vector3.zero, Quaternion.identity );
 			uiGameObject.transform.parent = m_contentRoot;
 
 			Vector3 pos = Vector3.zero;

@@ -51,16 +51,16 @@ public class LightningController : MonoBehaviour {
 		m_glowSpriteList = new List<tk2dSlicedSprite>(m_startPosList.Count);
 		m_startSpotList = new List<tk2dSprite>(m_startPosList.Count);
 		for (int i = 0; i < m_startPosList.Count; i++) {
-			GameObject glow = Instantiate(m_glowPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+			GameObject glow = Instantiate(m_glowPrefab, Vector3.zero, Quaternion.identity);
 			glow.transform.parent = m_boltRoot;
 			m_glowSpriteList.Add (glow.GetComponent<tk2dSlicedSprite>());
 
-			GameObject startSpot = Instantiate(m_spotPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+			GameObject startSpot = Instantiate(m_spotPrefab, Vector3.zero, Quaternion.identity);
 			startSpot.transform.parent = m_boltRoot;
 			m_startSpotList.Add(startSpot.GetComponent<tk2dSprite>());
 		}
 
-		GameObject endSpot = Instantiate(m_spotPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+		GameObject endSpot = Instantiate(m_spotPrefab, Vector3.zero, Quaternion.identity);
 		endSpot.transform.parent = m_boltRoot;
 		m_endSpot = endSpot.GetComponent<tk2dSprite>();
 
@@ -205,7 +205,7 @@ public class LightningController : MonoBehaviour {
 		List<tk2dBaseSprite> boltSpriteList = new List<tk2dBaseSprite>(count);
 
 		for (int i = 0; i < count; i++) {
-			GameObject bolt = Instantiate(m_boltPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+			GameObject bolt = Instantiate(m_boltPrefab, Vector3.zero, Quaternion.identity);
 			bolt.transform.parent = m_boltRoot;
 
 			tk2dBaseSprite sprite = bolt.GetComponent<tk2dBaseSprite>();		

@@ -17,7 +17,7 @@ public class MonoPool<T> where T : MonoBehaviour {
         m_pool = new Stack<T>(count);
 
         for (int i = 0; i < count; i++) {
-            var go = Object.Instantiate(prefab, Vector3.zero, Quaternion.identity) as GameObject;
+            var go = Object.Instantiate(prefab, Vector3.zero, Quaternion.identity);
             go.transform.parent = m_poolParent;
 
             // The prefab must carry a T component, otherwise null is pushed and Get fails on it

@@ -231,7 +231,7 @@ public class SettingMenu : MenuBase {
 
 		for(int i = 0; i < m_collectionRow; ++i) {
 			for(int j = 0; j < m_collectionCol; ++j) {
-				GameObject obj = Instantiate(m_badgePrefab, Vector3.zero, Quaternion.identity) as GameObject;
+				GameObject obj = Instantiate(m_badgePrefab, Vector3.zero, Quaternion.identity);
 				obj.transform.parent = m_collectionRoot;
 
 				Vector3 pos = obj.transform.localPosition;
@@ -268,7 +268,7 @@ public class SettingMenu : MenuBase {
 
 		for(int i = 0; i < 3; ++i) {
 			for(int j = 0; j < 3; ++j) {
-				GameObject obj = Instantiate(m_iconPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+				GameObject obj = Instantiate(m_iconPrefab, Vector3.zero, Quaternion.identity);
 				obj.transform.parent = m_powerRoot;
 
 				// The base position comes from the prefab rather than the new instance, so the
@@ -288,7 +288,7 @@ public class SettingMenu : MenuBase {
 		}
 
 
-		GameObject vObj = Instantiate(m_iconPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+		GameObject vObj = Instantiate(m_iconPrefab, Vector3.zero, Quaternion.identity);
 		vObj.transform.parent = m_powerRoot;
 
 		// The extra icon sits in the middle column of a fourth row; z of -1 puts it in front of

@@ -33,7 +33,7 @@ public class Shield : MonoBehaviour {
 		if (bullet == null || !bullet.IsReflectable) return;
 		// Only a bullet heading in is turned; one already on its way out passes.
 		Vector2 velocity = bullet.Velocity;
-		if (Vector2.Dot(velocity, (Vector2)(transform.position - coll.transform.position)) <= 0f) return;
+		if (Vector2.Dot(velocity, transform.position - coll.transform.position) <= 0f) return;
 		// A chaser would steer straight back at its target, so it loses it.
 		BulletChaser chaser = bullet as BulletChaser;
 		if (chaser != null) chaser.SetChaserTarget(null);
