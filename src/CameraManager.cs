@@ -67,8 +67,6 @@ public class CameraManager : MonoSingleton<CameraManager> {
 			m_camTweener.Pause();
 			m_camTweener.Kill();
 		}
-		Vector3 testVec = -targetPos;
-		testVec.z = 0;
 		// Independent update keeps the camera moving at normal speed while Time.timeScale is
 		// slowed.
 		m_camTweener = m_camera.transform.DOLocalMove(targetPos, m_camMoveDuration)

@@ -88,7 +88,7 @@ public class Enemy : MonoBehaviour {
 		m_spawner = spawner;
 		m_speed = speed;
 		
-		Vector2 heading = GameUtils.CalculateHeading(degree); ;
+		Vector2 heading = GameUtils.CalculateHeading(degree);
 		m_velocity = heading * speed;
 		m_degree = degree;
 		m_gameTime = gameTime;

@@ -48,7 +48,7 @@ public class LeaderboardContentUI : MonoBehaviour {
 			m_name.text = Global.DEFAULT_PLAYER_NAME;
 		}
 
-		m_score.text = data.StatValue.ToString(); ;
+		m_score.text = data.StatValue.ToString();
 
 		if(!isPlayer) {
 			// Rows alternate two bar sprites by rank parity; the player's own row always uses a

@@ -37,8 +37,7 @@ public class PlayerData : MonoSingleton<PlayerData> {
 	}
 
 	private void Start() {
-		PlayFabManager playFabManager = MonoSingleton<PlayFabManager>.Instance;
-		playFabManager.OnPlayFabPlayerScoreFetchedCallback += OnPlayerScoreFetchedCallback;
+		MonoSingleton<PlayFabManager>.Instance.OnPlayFabPlayerScoreFetchedCallback += OnPlayerScoreFetchedCallback;
 	}
 
 	public int GetExpRequired(int rank) {
