@@ -19,11 +19,11 @@ public class AdManager : MonoSingleton<AdManager> {
     }
 
     private InterstitialAd LoadAdMobRequest() {
-        string m_adMobInterstitialId = m_admobInterstitialIdIOS;
+        string adMobInterstitialId = m_admobInterstitialIdIOS;
         #if UNITY_ANDROID
-        m_adMobInterstitialId = m_admobInterstitialIdAndroid;
+        adMobInterstitialId = m_admobInterstitialIdAndroid;
         #endif
-        InterstitialAd ad = new InterstitialAd(m_adMobInterstitialId);
+        InterstitialAd ad = new InterstitialAd(adMobInterstitialId);
         ad.OnAdClosed += OnAdmobAdDidClose;
         ad.OnAdFailedToLoad += OnAdMobDidFail;
         AdRequest request = new AdRequest.Builder().Build();

@@ -53,8 +53,8 @@ public class AudioManager : MonoSingleton<AudioManager> {
         m_playedSFXDict = new Dictionary<SFX, AudioClip>();
     }
 
-    public void InitAudioManager(System.Action e) {
-        m_dataEventCallback = e;
+    public void InitAudioManager(System.Action callback) {
+        m_dataEventCallback = callback;
         StartCoroutine(LoadAudioDataCoroutine());
     }
 

@@ -89,7 +89,7 @@ public class EffectManager : MonoSingleton<EffectManager> {
 		Shake(MonoSingleton<GameManager>.Instance.World);
 	}
 
-	public void ShakeWorldRepat() {
+	public void ShakeWorldRepeat() {
 		// Loops forever until StopShakeWorldRepeat; calling it again replaces the reference,
 		// leaving the earlier tween running.
 		m_shakeRepeatTween = MonoSingleton<GameManager>.Instance.World.DOShakePosition(m_repeatShakeDuration, m_repeatStrength, m_repeatVibrato)

@@ -33,9 +33,9 @@ public class EnemySin : Enemy {
 		}
 	}
 	
-	public override void InitEnemyProperties (EnemySpawner spawner, float degree, float speed, float shieldDuration, float gameTime)
+	public override void InitEnemyProperties (EnemySpawner spawner, float degree, float speed, float shieldDistance, float gameTime)
 	{
-		base.InitEnemyProperties (spawner, degree, speed, shieldDuration, gameTime);
+		base.InitEnemyProperties (spawner, degree, speed, shieldDistance, gameTime);
 		
 		m_time = 0f;
 		m_frequency = 10f;

@@ -52,9 +52,9 @@ public class EnemySpiral : Enemy {
 		}
 	}
 
-	public override void InitEnemyProperties (EnemySpawner spawner, float degree, float speed, float shieldDuration, float gameTime)
+	public override void InitEnemyProperties (EnemySpawner spawner, float degree, float speed, float shieldDistance, float gameTime)
 	{
-		base.InitEnemyProperties (spawner, degree, speed, shieldDuration, gameTime);
+		base.InitEnemyProperties (spawner, degree, speed, shieldDistance, gameTime);
 
 		m_rotTime = 0;
 		m_radius = 60f;

@@ -14,7 +14,7 @@ public static partial class GameStart {
 		return item;
 	}
 
-	static tk2dSprite S(Component c) {
+	static tk2dSprite SpriteOf(Component c) {
 		return c.GetComponent<tk2dSprite>();
 	}
 
@@ -50,11 +50,11 @@ public static partial class GameStart {
 		Transform t = main.transform;
 		main.m_logoSprite = Spr("Logo", t, 0f, 420f);
 		main.m_rankLabel = Label("RankLabel", t, 0f, 260f);
-		main.m_playButton = S(Btn("PlayButton", t, 0f, 0f, main, "PlayButtonClicked", "PLAY", 260f, 260f));
-		main.m_settingButton = S(Btn("SettingsButton", t, -220f, -420f, main, "SettingButtonClicked", null, 140f, 140f));
-		main.m_leaderboardButton = S(Btn("LeaderboardButton", t, 0f, -420f, main, "LeaderboardButtonClicked", null, 140f, 140f));
+		main.m_playButton = SpriteOf(Btn("PlayButton", t, 0f, 0f, main, "PlayButtonClicked", "PLAY", 260f, 260f));
+		main.m_settingButton = SpriteOf(Btn("SettingsButton", t, -220f, -420f, main, "SettingButtonClicked", null, 140f, 140f));
+		main.m_leaderboardButton = SpriteOf(Btn("LeaderboardButton", t, 0f, -420f, main, "LeaderboardButtonClicked", null, 140f, 140f));
 		main.m_leaderboardIcon = Spr("Icon", main.m_leaderboardButton.transform);
-		main.m_achievementButton = S(Btn("AchievementsButton", t, 220f, -420f, main, "AchievementButtonClicked", null, 140f, 140f));
+		main.m_achievementButton = SpriteOf(Btn("AchievementsButton", t, 220f, -420f, main, "AchievementButtonClicked", null, 140f, 140f));
 		main.m_achievementIcon = Spr("Icon", main.m_achievementButton.transform);
 
 		// In-game overlay: the power-up icon slides in at the bottom, its name above it
@@ -96,7 +96,7 @@ public static partial class GameStart {
 		tabs.ToggleBtns = toggles;
 		lb.m_scrollArea = Add<tk2dUIScrollableArea>("ScrollArea", t, 0f, -160f);
 		lb.m_contentRoot = lb.m_scrollArea.contentContainer = Obj("Content", lb.m_scrollArea.transform).transform;
-		lb.m_moreBtnSprite = S(Btn("MoreButton", t, 0f, -330f, lb, "MoreButtonClicked", "MORE", 200f, 50f));
+		lb.m_moreBtnSprite = SpriteOf(Btn("MoreButton", t, 0f, -330f, lb, "MoreButtonClicked", "MORE", 200f, 50f));
 		lb.m_masking = Add<tk2dUIMask>("Mask", t, 0f, -360f);
 		lb.m_loadingSprite = Hidden(Spr("Loading", t, 0f, -220f)).gameObject;
 		lb.m_fbConnectButton = Hidden(Btn("FBConnectButton", t, 0f, -220f, lb, "FBConnectButtonClicked", "CONNECT FACEBOOK", 400f, 80f)).gameObject;
@@ -128,9 +128,9 @@ public static partial class GameStart {
 		t = pause.transform;
 		pause.m_pauseTitle = Label("PauseTitle", t, 0f, 420f, "PAUSED");
 		pause.m_topScoreLabel = Label("TopScoreLabel", t, 0f, 340f);
-		pause.m_audioButton = S(Btn("MusicButton", t, -120f, -460f, pause, "AudioButtonClicked", null, 140f, 140f));
+		pause.m_audioButton = SpriteOf(Btn("MusicButton", t, -120f, -460f, pause, "AudioButtonClicked", null, 140f, 140f));
 		pause.m_audioIcon = Spr("Icon", pause.m_audioButton.transform);
-		pause.m_quitButton = S(Btn("QuitButton", t, 120f, -460f, pause, "QuitButtonClicked", null, 140f, 140f));
+		pause.m_quitButton = SpriteOf(Btn("QuitButton", t, 120f, -460f, pause, "QuitButtonClicked", null, 140f, 140f));
 
 		// Revive menu
 		ReviveMenu revive = mm.m_reviveMenu = Hidden(Add<ReviveMenu>("ReviveMenu", ui));
@@ -145,7 +145,7 @@ public static partial class GameStart {
 		SettingMenu set = mm.m_settingMenu = Hidden(Add<SettingMenu>("SettingMenu", ui));
 		t = set.transform;
 		set.m_settingTitle = Label("SettingTitle", t, 0f, 540f);
-		set.m_backButton = S(Btn("BackButton", t, -280f, 540f, set, "BackButtonClicked", null, 100f, 100f));
+		set.m_backButton = SpriteOf(Btn("BackButton", t, -280f, 540f, set, "BackButtonClicked", null, 100f, 100f));
 		Transform page = Page("RootPage", t);
 		set.m_rootMenu = page.gameObject;
 		string[] names = { "Credits", "FollowUs", "Collection", "PowerUps", "ChangeName", "Restore" };

@@ -229,10 +229,10 @@ public class LightningController : MonoBehaviour {
 			
 			for (int j = 0; j < generatedSegments.Count; j++) {
 				Segment segment = generatedSegments[j];
-				Vector2 halfDist = new Vector2((segment.start.x + segment.end.x) * 0.5f, (segment.start.y + segment.end.y) * 0.5f);
+				Vector2 midPoint = new Vector2((segment.start.x + segment.end.x) * 0.5f, (segment.start.y + segment.end.y) * 0.5f);
 				// The nudge is scaled by how closely the midpoint's direction from the origin
 				// lines up with the segment, so segments lying across that direction bend little.
-				float dot = Vector2.Dot(halfDist.normalized, (segment.end - segment.start).normalized);	
+				float dot = Vector2.Dot(midPoint.normalized, (segment.end - segment.start).normalized);	
 
 				// Calculate segments length offset towards left-right
 				float offsetDotX = Random.Range(-BOLT_OFFSET, BOLT_OFFSET) * dot;
@@ -240,10 +240,10 @@ public class LightningController : MonoBehaviour {
 				// Calculate segments length offset towards up-down
 				float offsetDotY = Random.Range(-BOLT_OFFSET, BOLT_OFFSET) * dot;
 				
-				halfDist.x += offsetDotX;
-				halfDist.y += offsetDotY;
-				currSegments.Add(new Segment(segment.start, halfDist));
-				currSegments.Add(new Segment(halfDist, segment.end));
+				midPoint.x += offsetDotX;
+				midPoint.y += offsetDotY;
+				currSegments.Add(new Segment(segment.start, midPoint));
+				currSegments.Add(new Segment(midPoint, segment.end));
 			}
 			
 			generatedSegments.Clear();

@@ -17,20 +17,20 @@ public class PowerIcon : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A level of 0 or less shows the empty rank sprite and turns off the collider so the icon
+	/// A tier of 0 or less shows the empty rank sprite and turns off the collider so the icon
 	/// cannot be tapped.
 	/// </summary>
-	public void SetPowerIcon( POWER_UP_TYPE type, int level )
+	public void SetPowerIcon( POWER_UP_TYPE type, int tier )
 	{
 		m_type = type;
-		m_tier = level;
+		m_tier = tier;
 
-		if( level > 0 )
+		if( tier > 0 )
 		{
 			m_sprite.SetSprite( PowerUp.GetPowerUpIconName( type ) );
 
 			m_levelLabel.gameObject.SetActive( true );
-			m_levelLabel.text = UIUtils.GetTierLabel( level );
+			m_levelLabel.text = UIUtils.GetTierLabel( tier );
 
 			m_collider.enabled = true;
 		}

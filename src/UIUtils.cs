@@ -91,11 +91,11 @@ public static class UIUtils
 		return color;
 	}
 
-	public static void SetOpacity(tk2dBaseSprite sprite, float value, bool includeChidren=false)
+	public static void SetOpacity(tk2dBaseSprite sprite, float value, bool includeChildren=false)
 	{
-		// With includeChidren true, GetComponentsInChildren also returns this sprite, so the root
+		// With includeChildren true, GetComponentsInChildren also returns this sprite, so the root
 		// is changed along with every child.
-		if(includeChidren == false)
+		if(includeChildren == false)
 		{
 			Color color = sprite.color;
 			color.a = value;

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class WeaponLightning : WeaponBase
 {
-    BulletLightning m_bulletLaser;
+    BulletLightning m_bulletLightning;
 
     public Transform m_targetPoint;
     LightningController m_laserLightning;
@@ -13,7 +13,7 @@ public class WeaponLightning : WeaponBase
     {
         base.Awake();
         m_bulletPool.Init(m_bulletPrefab, 1, transform, GameManager.Instance.World);
-        m_bulletLaser = null;
+        m_bulletLightning = null;
         m_isSFXPlaying = false;
         m_type = WEAPON_TYPE.LIGHTNING;
 	}
@@ -23,7 +23,7 @@ public class WeaponLightning : WeaponBase
         base.Reset();
         // base.Reset returned the bullet to the pool. Clearing the reference makes the next Spawn
         // take a fresh one.
-        m_bulletLaser = null;
+        m_bulletLightning = null;
     }
 
     public override void SetStartSpawning(bool value)
@@ -38,7 +38,7 @@ public class WeaponLightning : WeaponBase
             {
                 m_isSFXPlaying = true;
                 AudioManager.Instance.PlaySFXLoop(SFX_LOOP.LIGHTNING);
-                EffectManager.Instance.ShakeWorldRepat();
+                EffectManager.Instance.ShakeWorldRepeat();
             }
         }
 
@@ -60,17 +60,17 @@ public class WeaponLightning : WeaponBase
     /// </summary>
     protected override void Spawn()
     {
-        if (m_bulletLaser == null)
+        if (m_bulletLightning == null)
         {
-            m_bulletLaser = (BulletLightning)m_bulletPool.Get();
+            m_bulletLightning = (BulletLightning)m_bulletPool.Get();
             // The bullet is parented to the weapon so it follows the turret.
-            m_bulletLaser.transform.parent = this.transform;
-            m_bulletLaser.transform.localPosition = Vector3.zero;
-            m_bulletLaser.SetBulletDamage(1);
-            m_bulletLaser.Activate();
-            m_bulletList.Add(m_bulletLaser);
+            m_bulletLightning.transform.parent = this.transform;
+            m_bulletLightning.transform.localPosition = Vector3.zero;
+            m_bulletLightning.SetBulletDamage(1);
+            m_bulletLightning.Activate();
+            m_bulletList.Add(m_bulletLightning);
 
-            Renderer rend = m_bulletLaser.GetComponent<Renderer>();
+            Renderer rend = m_bulletLightning.GetComponent<Renderer>();
             // The bullet's own renderer stays hidden. The visible beam comes from ShowLaser.
             rend.enabled = false;
         }
