@@ -157,7 +157,7 @@ public class EndMenu : MenuBase
         }
 
         // Update Gamer Services, check previous progress that can be unlocked from achievement
-        if (MonoSingleton<PlayerData>.Instance.GetSaveVersion() == 0)
+        if (MonoSingleton<PlayerData>.Instance.GetSaveVersion() == PlayerData.DEFAULT_SAVE_VERSION)
         {
             CheckPreviousAchievements();
             MonoSingleton<PlayerData>.Instance.UpdateSaveVersion();

@@ -180,8 +180,8 @@ public class LeaderboardUI : UIBase
 			// scroll to player position
 			if( playerIndex > 0 ) ScrollToPosition( playerIndex );
 			
-			// The more button appears only when the list has more than three entries.
-			m_moreBtnSprite.gameObject.SetActive( list.Count > 3 );
+			// The more button appears only when the list has more entries than the visible rows.
+			m_moreBtnSprite.gameObject.SetActive( list.Count > m_visibleRow );
 		}
 		else // no data available
 		{

@@ -263,7 +263,7 @@ public class LightningController : MonoBehaviour {
 			Vector2 lengthPerSegment = segmentList[i].end - segmentList[i].start;
 			// Sprites point along +Y, so 90 degrees is taken off the atan2 angle to line them up
 			// with the segment.
-			float eulerRotation = Mathf.Atan2 (lengthPerSegment.y, lengthPerSegment.x) * Mathf.Rad2Deg - 90f;
+			float eulerRotation = Mathf.Atan2 (lengthPerSegment.y, lengthPerSegment.x) * Mathf.Rad2Deg + GameUtils.SPRITE_ROT_OFFSET;
 			obj.transform.localEulerAngles = new Vector3(0f, 0f, eulerRotation);
 			
 			// A scale of 1 spans BOLT_SCALE_UNIT units; EXTRA_SCALE overlaps neighbours to hide
@@ -280,7 +280,7 @@ public class LightningController : MonoBehaviour {
 			dimensions.y = Mathf.Max(100f, length.magnitude);
 			m_glowSpriteList[i].dimensions = dimensions;
 
-			float eulerRotation = Mathf.Atan2 (length.y, length.x) * Mathf.Rad2Deg - 90f;
+			float eulerRotation = Mathf.Atan2 (length.y, length.x) * Mathf.Rad2Deg + GameUtils.SPRITE_ROT_OFFSET;
 			m_glowSpriteList[i].transform.localEulerAngles = new Vector3(0f, 0f, eulerRotation);
 		}
 	}
