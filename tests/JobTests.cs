@@ -1,5 +1,6 @@
-// One test per job of JOBS.md (1-8, 15, 16), each through the game's own start as the host drives it: frames, taps,
-// touches, the back key and app pause.
+// One test per job of the game (launch, a round, levels, meteor kinds, power-ups, pause, revive, end of round, audio,
+// the return reminder), each through the game's own start as the host drives it: frames, taps, touches, the back key
+// and app pause.
 using System;
 using System.Linq;
 using GoogleMobileAds.Api;
@@ -45,7 +46,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job01_LaunchShowsMainMenuRankAndStartsServices() {
+    public void LaunchShowsMainMenuRankAndStartsServices() {
         string data;
         using (GameHost first = new GameHost()) {
             data = first.DataPath;
@@ -68,7 +69,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job02_TouchStartsRoundShotScoresPassingMeteorEndsIt() {
+    public void TouchStartsRoundShotScoresPassingMeteorEndsIt() {
         using (GameHost game = new GameHost()) {
             game.Wait(1f);
             game.Tap("PlayButton");
@@ -88,7 +89,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job03_LevelLabelRisesAndNewRoundStartsAtLevelOne() {
+    public void LevelLabelRisesAndNewRoundStartsAtLevelOne() {
         using (GameHost game = Play()) {
             Assert.Equal("LEVEL 1", game.Label("LevelLabel"));
             Assert.True(Steer(game, () => game.Label("LevelLabel") == "LEVEL 2", 15f));
@@ -102,7 +103,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job04_MeteorKindsSplitterClonesAndShieldReflects() {
+    public void MeteorKindsSplitterClonesAndShieldReflects() {
         using (GameHost game = Play()) {
             bool sin = false, spiral = false, split = false, clones = false, reflected = false, shieldFar = false, overCap = false;
             LevelManager levels = Object.FindObjectOfType<LevelManager>();
@@ -134,7 +135,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job05_PowerUpAppearsOppositeIsCollectedAndExpires() {
+    public void PowerUpAppearsOppositeIsCollectedAndExpires() {
         using (GameHost game = new GameHost()) {
             Data.GainExp(5); // rank 2 unlocks the machine gun
             Play(game);
@@ -154,7 +155,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job06_PauseShowsBestMusicToggleKeptResumeAndQuit() {
+    public void PauseShowsBestMusicToggleKeptResumeAndQuit() {
         string data;
         using (GameHost game = new GameHost()) {
             data = game.DataPath;
@@ -185,7 +186,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job07_ReviveKeepsScoreThenSecondGameOverEnds() {
+    public void ReviveKeepsScoreThenSecondGameOverEnds() {
         using (GameHost game = Play()) {
             Assert.True(Steer(game, () => Score >= 2, 15f));
             Assert.True(Until(() => GameHost.Touchable("ReviveAdButton"), 15f));
@@ -205,7 +206,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job08_EndMenuScoreBestAndRankUp() {
+    public void EndMenuScoreBestAndRankUp() {
         using (GameHost game = Play()) {
             Assert.True(Steer(game, () => Score >= 6, 20f)); // 5 exp makes rank 2
             Assert.True(Until(() => GameHost.Touchable("CancelButton"), 15f));
@@ -227,7 +228,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job15_MusicFadesInAndOutShotsSound() {
+    public void MusicFadesInAndOutShotsSound() {
         using (GameHost game = new GameHost()) {
             AudioSource sfx = MonoSingleton<AudioManager>.Instance.m_sfxSource;
             game.Wait(1f);
@@ -249,7 +250,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job16_LeavingSchedulesReminderReturningCancelsIt() {
+    public void LeavingSchedulesReminderReturningCancelsIt() {
         using (GameHost game = new GameHost()) {
             EngineHost.SendApplicationPause(true);
             LocalNotification.Notification n = LocalNotification.Scheduled[1];

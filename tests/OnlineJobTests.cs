@@ -1,4 +1,5 @@
-// Jobs 9-14, 17 and 18 (../shared/JOBS.md), each driven through the game's start as the host example drives it.
+// One test per job of the online services, the store and the saved data, each driven through the game's start as the
+// host example drives it.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -61,7 +62,7 @@ public class OnlineJobTests {
     }
 
     [Fact]
-    public void Job09_RemoveAds_StorePrice_DeclinedThenPaid_X2ExpNoAds() {
+    public void RemoveAds_StorePrice_DeclinedThenPaid_X2ExpNoAds() {
         using (GameHost g = new GameHost(beforeBoot: () => StandardPurchasingModule.Instance().Price = "$2.49")) {
             g.Wait(1f);
             Round(g, 1);
@@ -95,7 +96,7 @@ public class OnlineJobTests {
     }
 
     [Fact]
-    public void Job10_Leaderboards_PlayerRowMarked_FriendsWithFacebookNames() {
+    public void Leaderboards_PlayerRowMarked_FriendsWithFacebookNames() {
         using (GameHost bob = new GameHost(deviceId: "bob")) {
             bob.Facebook("20", "Bob Builder", "10", "Ann Smith");
             bob.Wait(1f);
@@ -128,7 +129,7 @@ public class OnlineJobTests {
     }
 
     [Fact]
-    public void Job11_TopScore_SentToPlayFabAndPlayGames_HigherOnlineBestRestored() {
+    public void TopScore_SentToPlayFabAndPlayGames_HigherOnlineBestRestored() {
         string path;
         int score;
         using (GameHost g = new GameHost()) {
@@ -149,7 +150,7 @@ public class OnlineJobTests {
     }
 
     [Fact]
-    public void Job12_Settings_Pages_Links_Collection_Powers_ChangeName() {
+    public void Settings_Pages_Links_Collection_Powers_ChangeName() {
         using (GameHost g = new GameHost()) {
             Data.GainExp(15); // rank 3: the first medal and the machine gun
             g.Wait(1f);
@@ -211,7 +212,7 @@ public class OnlineJobTests {
     }
 
     [Fact]
-    public void Job13_PlayGamesScreens_ShownWhenSignedIn_RefusedWhenNot() {
+    public void PlayGamesScreens_ShownWhenSignedIn_RefusedWhenNot() {
         foreach (string device in new[] { "test-device", "" }) {
             using (GameHost g = new GameHost(deviceId: device)) {
                 g.Wait(1f);
@@ -226,7 +227,7 @@ public class OnlineJobTests {
     }
 
     [Fact]
-    public void Job14_BackButton_OnEachScreen() {
+    public void BackButton_OnEachScreen() {
         using (GameHost g = new GameHost()) {
             g.Wait(1f);
             Back();
@@ -276,7 +277,7 @@ public class OnlineJobTests {
     }
 
     [Fact]
-    public void Job17_AlteredSave_FlagsCheater_BestZero_NoScoreSent() {
+    public void AlteredSave_FlagsCheater_BestZero_NoScoreSent() {
         string path;
         using (GameHost g = new GameHost()) {
             path = g.DataPath;
@@ -310,7 +311,7 @@ public class OnlineJobTests {
     }
 
     [Fact]
-    public void Job18_SavedProgress_KeptAfterRestart() {
+    public void SavedProgress_KeptAfterRestart() {
         string path;
         int best;
         using (GameHost g = new GameHost()) {
